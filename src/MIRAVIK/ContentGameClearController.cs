@@ -1,0 +1,9 @@
+using DRATERIA;
+using UnityEngine;
+
+namespace MIRAVIK
+{
+	public class ContentGameClearController : ContentController
+	{
+	}
+}

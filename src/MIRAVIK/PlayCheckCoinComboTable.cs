@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MIRAVIK
+{
+    [CreateAssetMenu(menuName = "Table/PlayCheck/PlayCheckCoinComboTable")]
+    public class PlayCheckCoinComboTable : PlayCheckDataTable
+    {
+    }
+}

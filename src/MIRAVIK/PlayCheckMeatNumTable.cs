@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace MIRAVIK
+{
+    [CreateAssetMenu(menuName = "Table/PlayCheck/PlayCheckMeatNumTable")]
+    public class PlayCheckMeatNumTable : PlayCheckDataTable
+    {
+    }
+}
