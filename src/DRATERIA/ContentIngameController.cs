@@ -1,23 +1,12 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Bitmap2DDefine;
-using Bgm;
-using Se;
-using AdvertisingInfo;
-using CharacterDefine;
-using CharacterDefine.Player;
 using System;
-using ChargeItem;
 
 using Hash = System.Collections.Hashtable;
 
-using RaceEvent;
 
-using DebugSetting;
 
-using FriendDefine;
 
-using AdControl;
 
 
 namespace DRATERIA

@@ -1,11 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using NaptimeDefine;
-using SharePhrase;
-using Bitmap2DDefine;
-using Bgm;
-using Se;
-using UI;
 
 namespace DRATERIA
 {

@@ -1,7 +1,3 @@
-using Bitmap2DDefine;
-using Native;
-using NativeDefine;
-using StoreDefine;
 using UnityEngine;
 
 namespace DRATERIA

@@ -48,7 +48,7 @@ namespace DRATERIA
 			return (instance_ != null);
 		}
 
-		protected void Awake()
+		protected virtual void Awake()
 		{
 			CheckInstance();
 		}

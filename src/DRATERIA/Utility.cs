@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text;
+using Path = System.IO.Path;
 using UnityEngine;
 
 namespace DRATERIA

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using DRATERIA.Sound;
 
 namespace MIRAVIK
 {
@@ -283,7 +282,7 @@ public class BallController : MonoBehaviour
     private Transform character_ = null;
     private Rigidbody ballBody_ = null;
     private MeshRenderer meshRenderer = null;
-    private MasterController.RouteLine currentRouteLine_ = null;
+    private MasterController.RouteLine currentRouteLine_;
     protected class MotionKey
     {
         public readonly static string dash = "Dash";

@@ -1,5 +1,4 @@
 using UnityEngine;
-using GooglePlayGames.BasicApi;
 using GooglePlayGames;
 
 namespace MIRAVIK
