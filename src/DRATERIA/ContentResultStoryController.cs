@@ -146,7 +146,7 @@ namespace DRATERIA
           return;
         }
 
-        AudioManager.PlaySe(Se.AudioIndex.Se.StoryTouch, 0.0f, false);
+        AudioManager.PlaySe(AudioIndex.Se.StoryTouch, 0.0f, false);
         // Touch is blocked until the next idle event, so fast repeat taps cannot skip texts or
         // fire the fade twice.
         Touchable = false;

@@ -70,11 +70,11 @@ namespace MIRAVIK
         private GameObject    characterMasterObject_ = null;
 
         // 乱数
-        private System.Random    random_ = new System.Random();
+        private DRATERIA.Random    random_ = new DRATERIA.Random();
         /// <summary>
         /// A separate instance, so draws from Random never shift this sequence.
         /// </summary>
-        private System.Random    randomReproduce_ = new System.Random();
+        private DRATERIA.Random    randomReproduce_ = new DRATERIA.Random();
 
         //---------------------------------------------------------------
         // ロード中ロードデータ
@@ -269,13 +269,13 @@ namespace MIRAVIK
                 return false;
             }
 
-            data_.CreateSceneDataIdList((int)SequenceManager.SceneIndex.Menu);
-            data_.CreateSceneDataIdList((int)SequenceManager.SceneIndex.Result);
-            data_.CreateSceneDataIdList((int)SequenceManager.SceneIndex.Race);
+            data_.CreateSceneDataIdList((int)SceneIndex.Root);
+            data_.CreateSceneDataIdList((int)SceneIndex.Menu);
+            data_.CreateSceneDataIdList((int)SceneIndex.Race);
 
-            sequence_.RootSceneIndex  = (int)SequenceManager.SceneIndex.Menu;
+            sequence_.RootSceneIndex  = (int)SceneIndex.Root;
 
-            data_.CurrentSceneIndex = (int)SequenceManager.SceneIndex.Menu;
+            data_.CurrentSceneIndex = (int)SceneIndex.Root;
 
             return true;
         }
@@ -385,11 +385,11 @@ namespace MIRAVIK
             return animating;
         }
 
-        public static System.Random Random
+        public static DRATERIA.Random Random
         {
             get
             {
-                System.Random   random = null;
+                DRATERIA.Random   random = null;
 
                 if( SingletonMonoBehaviour<ApplicationManager>.Instance )
                 {
@@ -397,24 +397,24 @@ namespace MIRAVIK
                 } else {
                     // Without a manager, each call returns a new unshared instance, so there is no
                     // continuous sequence.
-                    random = new System.Random();
+                    random = new DRATERIA.Random();
                 }
 
                 return  random;
             }
         }
 
-        public static System.Random RandomReproduce
+        public static DRATERIA.Random RandomReproduce
         {
             get
             {
-                System.Random   random = null;
+                DRATERIA.Random   random = null;
 
                 if( SingletonMonoBehaviour<ApplicationManager>.Instance )
                 {
                     random = SingletonMonoBehaviour<ApplicationManager>.Instance.randomReproduce_;
                 } else {
-                    random = new System.Random();
+                    random = new DRATERIA.Random();
                 }
 
                 return  random;

@@ -863,7 +863,7 @@ public class BallController : MonoBehaviour
             // The wind pushes routeOffsetX_, which is the same target that steering eases toward,
             // so the drift blends in smoothly; it stops when effectTime reaches zero.
             crossWindParam_.effectTime -= TimeManager.DeltaTime;
-            if ( crossWindParam_.windDir == GimmickCrossWind.Param.Dir.Left )
+            if ( crossWindParam_.windDir == GimmickCrossWind.WindDirection.Left )
             {
                 routeOffsetX_ += crossWindParam_.windValue * TimeManager.DeltaTime;
             }

@@ -18,8 +18,8 @@ namespace MIRAVIK
 
 		public enum WindDirection
 		{
-			left,
-			right,
+			Left,
+			Right,
 		}
 	
 		[SerializeField]

@@ -8,7 +8,7 @@ namespace MIRAVIK {
 		public void OnTriggerEnter(Collider other) {
 			if(MasterController.IsBallCollider(other)) {
 				// トースト生成
-				SingletonMonoBehaviour<ToastManager>.Instance.CreateToast( ToastManager.ToastType.BossAppear );
+				SingletonMonoBehaviour<ToastManager>.Instance.CreateToast( (int)ToastManager.ToastId.BossOpening, 0, null );
 
 				// ボス生成
 				RaceController.Instance.BossManager.CreateBossObject( transform );

@@ -11,6 +11,16 @@ namespace MIRAVIK {
 	public class ToastManager : SingletonMonoBehaviour<ToastManager> {
 		public delegate void OnCreate();
 
+		/// <summary>
+		/// The slots of toastPrefab_.
+		/// </summary>
+		public enum ToastId {
+			RaceTarget,
+			HighScore,
+			RaceLevelUp,
+			BossOpening,
+		}
+
 		private GameObject toastObject_ = null;
 		private Queue<ToastInfo> toastRequest_ = new Queue<ToastInfo>();
 		[SerializeField]

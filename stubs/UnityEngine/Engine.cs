@@ -183,6 +183,20 @@ namespace UnityEngine
 			UnityEngine.UI.Selectable.Tap(target);
 		}
 
+		/// <summary>A finger goes down on the object (a drag starts there).</summary>
+		public static void PointerDown(GameObject target)
+		{
+			if (UnityEngine.UI.Selectable.Reachable(target))
+			{
+				UnityEngine.UI.Selectable.PointerDown(target);
+			}
+		}
+
+		public static void PointerUp(GameObject target)
+		{
+			UnityEngine.UI.Selectable.PointerUp(target);
+		}
+
 		public static void SetTouches(params Touch[] touches)
 		{
 			Input.touches_ = touches;

@@ -84,6 +84,11 @@ namespace UnityEngine
 
 		public Component AddComponent(Type type)
 		{
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				// Every object here already has a RectTransform.
+				return transform_;
+			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject_ = this;
 			Serializer.FillEmpty(c);

@@ -48,6 +48,7 @@ namespace UnityEngine.Events
 	{
 		public Object target;
 		public string methodName;
+		public Object argument;
 	}
 
 	/// <summary>Runtime listeners, and persistent calls as a scene wires them (Instantiate copies those).</summary>
@@ -67,10 +68,11 @@ namespace UnityEngine.Events
 			listeners_.Remove(call);
 		}
 
-		/// <summary>What the scene editor stores: a public method of a component, by name. Not a runtime Unity call.</summary>
-		public void AddPersistentListener(Object target, string methodName)
+		/// <summary>What the scene editor stores: a public method of a component, by name, with an optional
+		/// object argument. Not a runtime Unity call.</summary>
+		public void AddPersistentListener(Object target, string methodName, Object argument = null)
 		{
-			calls_.Add(new PersistentCall { target = target, methodName = methodName });
+			calls_.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
 		}
 
 		public void Invoke()
@@ -79,10 +81,11 @@ namespace UnityEngine.Events
 			{
 				if (call.target)
 				{
-					var m = call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+					var m = Array.Find(call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public),
+						x => x.Name == call.methodName && x.GetParameters().Length == (call.argument != null ? 1 : 0));
 					try
 					{
-						m.Invoke(call.target, null);
+						m.Invoke(call.target, call.argument != null ? new object[] { call.argument } : null);
 					}
 					catch (TargetInvocationException e)
 					{

@@ -1,0 +1,8 @@
+namespace MIRAVIK
+{
+	public enum RewardType
+	{
+		Coin,
+		Ball,
+	}
+}
