@@ -1,0 +1,169 @@
+// The host's side of the game: boots it as the Unity player would on a 1080x1920 Android phone,
+// runs frames at 30 per second of game time, and acts as a finger and the back key.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using DRATERIA;
+using MIRAVIK;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+	public static class Game
+	{
+		public const float FrameTime = 1f / 30f;
+
+		private static string shownScene_;
+		private static string shownState_;
+
+		/// <summary>What changes of scene and state are told to; the console by default.</summary>
+		public static Action<string> Out = Console.WriteLine;
+
+		/// <summary>Starts the game on an emptied engine: registers the scenes and assets, loads Root.</summary>
+		public static void Boot(string dataPath)
+		{
+			Engine.Reset();
+			GooglePlayGames.PlayGamesPlatform.Reset();
+			Directory.CreateDirectory(dataPath);
+			Application.persistentDataPath = dataPath;
+			Application.streamingAssetsPath = System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
+			shownScene_ = null;
+			shownState_ = null;
+			Engine.RegisterScene(SceneIndex.Root, SceneIndex.GetName(SceneIndex.Root), RootScene.Build);
+			Engine.RegisterScene(SceneIndex.Menu, SceneIndex.GetName(SceneIndex.Menu), MenuScene.Build);
+			Tables.RegisterBallModels();
+			Engine.LoadFirstScene(SceneIndex.Root);
+		}
+
+		public static void Frame()
+		{
+			Engine.Frame(FrameTime);
+			var scene = Engine.ActiveSceneName;
+			var state = State;
+			if (scene != shownScene_ || state != shownState_)
+			{
+				shownScene_ = scene;
+				shownState_ = state;
+				Out(string.Format("[{0} / {1}]", scene, state ?? "-"));
+			}
+		}
+
+		public static void Wait(float seconds)
+		{
+			for (float t = 0f; t < seconds - 1e-4f; t += FrameTime)
+			{
+				Frame();
+			}
+		}
+
+		/// <summary>The state of the active scene's controller, by its state class.</summary>
+		public static string State
+		{
+			get
+			{
+				SceneController controller = null;
+				foreach (var go in Engine.SceneObjects())
+				{
+					var c = go.GetComponent<SceneController>();
+					if (c != null && go.activeInHierarchy && SceneIndex.GetName(c.SceneIndex) == Engine.ActiveSceneName)
+					{
+						controller = c;
+					}
+				}
+				var current = controller != null ? controller.CurrentSceneState : null;
+				if (current == null)
+				{
+					return null;
+				}
+				var name = current.GetType().Name;
+				return name.EndsWith("State") ? name.Substring(0, name.Length - "State".Length) : name;
+			}
+		}
+
+		/// <summary>Whether the UI takes input: the event system is on (InputManager switches it).</summary>
+		public static bool InputEnabled
+		{
+			get { return InputManager.Enabled; }
+		}
+
+		public static GameObject Find(string name)
+		{
+			return GameObject.Find(name);
+		}
+
+		/// <summary>A finger taps the active object named name; false if there is none or input is off.</summary>
+		public static bool Tap(string name)
+		{
+			var target = Find(name);
+			if (target == null || !InputEnabled)
+			{
+				return false;
+			}
+			Engine.Tap(target);
+			return true;
+		}
+
+		/// <summary>A finger goes down on the object, moves dx,dy pixels over a few frames, and lifts.</summary>
+		public static bool Swipe(string name, float dx, float dy)
+		{
+			var target = Find(name);
+			if (target == null || !InputEnabled)
+			{
+				return false;
+			}
+			const int steps = 6;
+			var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			var step = new Vector2(dx / steps, dy / steps);
+			Engine.PointerDown(target);
+			Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = start });
+			Frame();
+			for (int i = 1; i <= steps; i++)
+			{
+				Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = new Vector2(start.x + step.x * i, start.y + step.y * i), deltaPosition = step });
+				Frame();
+			}
+			Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = new Vector2(start.x + dx, start.y + dy) });
+			Engine.PointerUp(target);
+			Frame();
+			return true;
+		}
+
+		public static void Back()
+		{
+			Engine.PressBack();
+		}
+
+		/// <summary>What the player sees: scene and state, then each active button, text and number.</summary>
+		public static string ScreenText()
+		{
+			var sb = new StringBuilder();
+			sb.AppendFormat("scene {0}, state {1}\n", Engine.ActiveSceneName, State ?? "-");
+			foreach (var go in Engine.SceneObjects())
+			{
+				if (!go.activeInHierarchy)
+				{
+					continue;
+				}
+				var button = go.GetComponent<Button>();
+				if (button != null)
+				{
+					var sprite = button.image != null && button.image.sprite != null ? " " + button.image.sprite.name : "";
+					sb.AppendFormat("  button {0}{1}{2}\n", go.name, button.IsInteractable() ? "" : " (off)", sprite);
+				}
+				var text = go.GetComponent<Text>();
+				if (text != null && !string.IsNullOrEmpty(text.text))
+				{
+					sb.AppendFormat("  text {0}: {1}\n", go.name, text.text.Replace("\n", " / ").TrimEnd(' ', '/'));
+				}
+				var digits = go.GetComponent<BitmapDigit>();
+				if (digits != null)
+				{
+					sb.AppendFormat("  number {0}: {1}\n", go.name, digits.Value);
+				}
+			}
+			return sb.ToString();
+		}
+	}
+}
