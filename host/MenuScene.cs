@@ -60,7 +60,7 @@ namespace Host
 			{
 				Make.Set(panel, name, Make.Text(name.Substring("Text".Length), go));
 			}
-			var signIn = Toggle("SignIn", go, "sign_in", "sign_out");
+			var signIn = Toggle("SignIn", go, "signed_in", "signed_out");
 			signIn.onClick.AddPersistentListener(panel, "OnClickSignInOut");
 			Make.Set(panel, "ButtonSignInOut", signIn);
 			Toggle("Bgm", go, "bgm_on", "bgm_off").gameObject.AddComponent<SettingButtonBgm>();

@@ -123,7 +123,7 @@ namespace DRATERIA
                             using ( MemoryStream stream = new MemoryStream( readBytes ) ) {
                                 using ( CryptoStream cryptoStream = new CryptoStream( stream, decryptor, CryptoStreamMode.Read ) ) {
                                     byte[] decryptBytes = new byte[readBytes.Length];
-                                    cryptoStream.Read( decryptBytes, 0, decryptBytes.Length );
+                                    cryptoStream.ReadAtLeast( decryptBytes, decryptBytes.Length, false );
 
                                     // バイナリから逆シリアライズ
                                     using ( MemoryStream decryptStream = new MemoryStream( decryptBytes ) ) {

@@ -371,11 +371,11 @@ namespace MIRAVIK
 				var sePlayer = SingletonMonoBehaviour<AudioManager>.Instance.sePlayers_[(int)seIndex];
 				if (sePlayer)
 				{
+					sePlayer.SetSeIndex(seIndex);
 					sePlayer.SetLoop(loop);
 					// Unlike BGM, an SE fade of 0 is kept as-is and makes the player start at full
 					// volume with no fade.
 					sePlayer.SetFadeSec(fadeSec);
-					sePlayer.SetSeIndex(seIndex);
 					sePlayer.Play();
 				}
 			}

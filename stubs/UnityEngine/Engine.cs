@@ -43,6 +43,19 @@ namespace UnityEngine
 		/// <summary>Empties the engine: no scenes, objects, assets, time or input.</summary>
 		public static void Reset()
 		{
+			// The objects of the last run go as a quit would take them: OnDisable and OnDestroy
+			// run, so the game's static singletons let go of them.
+			foreach (var scene in scenes_.ToArray())
+			{
+				foreach (var root in scene.roots.ToArray())
+				{
+					DestroyNow(root);
+				}
+			}
+			foreach (var asset in assets_.ToArray())
+			{
+				DestroyNow(asset);
+			}
 			registry_.Clear();
 			scenes_.Clear();
 			assets_.Clear();

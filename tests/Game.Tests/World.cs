@@ -36,7 +36,7 @@ namespace Game.Tests
 
 		public void Dispose()
 		{
-			UnityEngine.Debug.Sink = Console.WriteLine;
+			UnityEngine.Debug.Sink = _ => { };
 			if (Directory.Exists(Data))
 			{
 				Directory.Delete(Data, true);

@@ -1,0 +1,39 @@
+using System.Linq;
+using MIRAVIK;
+using UnityEngine;
+using Xunit;
+using Plugin = UnityEngine.Android.SePool;
+
+namespace Game.Tests
+{
+	public class SoundTests : World
+	{
+		private static Plugin.Sound Sound(AudioIndex.Se se)
+		{
+			return Plugin.Created.Where(p => !p.Disposed && p.Sounds.ContainsKey((int)se)).Select(p => p.Sounds[(int)se]).First();
+		}
+
+		[Fact]
+		public void TheMenuPlaysItsMusicAndATapPlaysItsSound()
+		{
+			Boot();
+			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "bgm_menu");
+
+			Tap("Settings");
+
+			Assert.Contains((int)AudioIndex.Se.Decision, Plugin.Played);
+			Assert.Equal(1, Sound(AudioIndex.Se.Decision).PlayCount);
+		}
+
+		[Fact]
+		public void ALoopingEffectLoopsFromItsFirstPlay()
+		{
+			Boot();
+
+			AudioManager.PlaySe(AudioIndex.Se.Roulette, 0f, true);
+
+			Assert.True(Sound(AudioIndex.Se.Roulette).Looping);
+			Assert.False(Sound(AudioIndex.Se.Decision).Looping);
+		}
+	}
+}
