@@ -81,12 +81,9 @@ namespace Host
 		{
 			var panel = Make.Panel<ContentStageSelect>("StageSelect", canvas);
 			var go = panel.gameObject;
-			var littleRed = Toggle("LittleRed", go, "stage_open", "stage_locked");
-			littleRed.onClick.AddPersistentListener(state, "ToLittleRedRaceScene", littleRed);
-			var alice = Toggle("Alice", go, "stage_open", "stage_locked");
-			alice.onClick.AddPersistentListener(state, "ToAliceRaceScene", alice);
-			var handG = Toggle("HanselAndGretel", go, "stage_open", "stage_locked");
-			handG.onClick.AddPersistentListener(state, "ToHanselAndGretelRaceScene", handG);
+			var littleRed = Stage("LittleRed", go, state, "ToLittleRedRaceScene");
+			var alice = Stage("Alice", go, state, "ToAliceRaceScene");
+			var handG = Stage("HanselAndGretel", go, state, "ToHanselAndGretelRaceScene");
 			Make.Button("BallSelect", go, state, "SetBallSelectState");
 			Make.Button("Back", go, state, "SetTitleState");
 			Make.Set(panel,
@@ -103,6 +100,16 @@ namespace Host
 				"highScoreAlice_", Make.Text("HighScoreAlice", go),
 				"highScoreHanselAndGratel_", Make.Text("HighScoreHanselAndGretel", go));
 			return go;
+		}
+
+		/// <summary>A stage's tap area, over the stage button that shows it open or locked: a tap on a
+		/// locked stage still reaches the state, which plays the close sound.</summary>
+		private static Button Stage(string name, GameObject parent, StageSelectState state, string method)
+		{
+			var area = Make.Button(name, parent);
+			var stage = Toggle(name + "Stage", area.gameObject, "stage_open", "stage_locked");
+			area.onClick.AddPersistentListener(state, method, stage);
+			return stage;
 		}
 
 		private static GameObject Finish(GameObject canvas, FinishState state)

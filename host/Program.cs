@@ -64,6 +64,11 @@ namespace Host
 						Console.WriteLine("commands: tap NAME, swipe NAME DX DY, back, wait S, screen, quit");
 						break;
 				}
+				if (Application.QuitRequested)
+				{
+					// The game asked to quit, as the phone would end it.
+					return 0;
+				}
 			}
 			return 0;
 		}

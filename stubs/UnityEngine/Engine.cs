@@ -236,6 +236,11 @@ namespace UnityEngine
 
 		internal static AsyncOperation LoadSceneAsync(int buildIndex)
 		{
+			if (!registry_.ContainsKey(buildIndex))
+			{
+				Debug.LogFormat("Scene with build index {0} couldn't be loaded because it has not been added to the build", buildIndex);
+				return null;
+			}
 			var op = new AsyncOperation();
 			bool requested = false;
 			op.update_ = () =>
@@ -395,11 +400,17 @@ namespace UnityEngine
 
 		internal static void OnAddComponent(Component c)
 		{
+			Register(c);
+			RefreshComponent(c);
+		}
+
+		/// <summary>Scripts get Start, Update and the other per-frame messages.</summary>
+		internal static void Register(Component c)
+		{
 			if (c is MonoBehaviour mb)
 			{
 				behaviours_.Add(mb);
 			}
-			RefreshComponent(c);
 		}
 
 		/// <summary>Runs Awake, OnEnable and OnDisable where activation changed, children included.</summary>

@@ -157,6 +157,7 @@ namespace UnityEngine
 				var n = (Component)Activator.CreateInstance(c.GetType(), true);
 				n.gameObject_ = copy;
 				copy.components_.Add(n);
+				Engine.Register(n);
 				map[c] = n;
 				pairs.Add(new KeyValuePair<Component, Component>(c, n));
 			}
