@@ -105,7 +105,8 @@ namespace Host
 			return true;
 		}
 
-		/// <summary>A finger goes down on the object, moves dx,dy pixels over a few frames, and lifts.</summary>
+		/// <summary>A finger goes down on the object, where its canvas shows it on the screen, moves dx,dy pixels over a few
+		/// frames, and lifts. The press goes to the first button at or above the object, as a raycast's does.</summary>
 		public static bool Swipe(string name, float dx, float dy)
 		{
 			var target = Find(name);
@@ -114,7 +115,13 @@ namespace Host
 				return false;
 			}
 			const int steps = 6;
-			var start = new Vector2(Screen.width / 2f, Screen.height / 2f);
+			var scaler = target.transform.GetComponentInParent<CanvasScaler>();
+			var scale = scaler != null ? Screen.width / scaler.referenceResolution.x : 1f;
+			var start = new Vector2(Screen.width / 2f + target.transform.position.x * scale, Screen.height / 2f + target.transform.position.y * scale);
+			while (target.GetComponent<Selectable>() == null && target.transform.parent != null)
+			{
+				target = target.transform.parent.gameObject;
+			}
 			var step = new Vector2(dx / steps, dy / steps);
 			Engine.PointerDown(target);
 			Engine.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = start });
