@@ -227,10 +227,13 @@ namespace UnityEngine.UI
 			return true;
 		}
 
-		/// <summary>Whether a finger on the object reaches it: active, and no CanvasGroup above blocks raycasts.</summary>
+		/// <summary>Whether a finger on the object reaches it: active, its graphic (if it has one) a raycast
+		/// target, and no CanvasGroup above blocks raycasts.</summary>
 		internal static bool Reachable(GameObject target)
 		{
-			return target != null && target.activeInHierarchy && AllowedByGroups(target, g => g.blocksRaycasts);
+			var graphic = target != null ? target.GetComponent<Graphic>() : null;
+			return target != null && target.activeInHierarchy && (graphic == null || graphic.raycastTarget)
+				&& AllowedByGroups(target, g => g.blocksRaycasts);
 		}
 
 		internal static void PointerDown(GameObject target)
