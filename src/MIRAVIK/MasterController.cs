@@ -927,7 +927,7 @@ namespace MIRAVIK {
 				case 1: { // スワイプで動かしている時
 						// The infinity vector means "no swipe input this frame". The input and the
 						// touch flag are reset at the end of every frame.
-						if ( previewInputRotate_ != Vector3Inf ){
+						if ( previewInputRotate_.x != Mathf.Infinity ){
 							// The input is turned into the ball's local space before it is applied
 							// as an extra rotation.
 							Quaternion rotation = Quaternion.Euler( Quaternion.Inverse( Ball.transform.localRotation ) * previewInputRotate_ );
