@@ -72,6 +72,7 @@ namespace Host
 			{
 				Make.Object((string)key.GetValue(null), particles).AddComponent<ParticleSystem>();
 			}
+			Make.Object("Body", character).AddComponent<SkinnedMeshRenderer>();
 			character.AddComponent<FigureController>();
 			Make.Add<RideOnBall>(character, "TargetBall", ball.transform);
 
