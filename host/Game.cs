@@ -149,7 +149,7 @@ namespace Host
 			sb.AppendFormat("scene {0}, state {1}\n", Engine.ActiveSceneName, State ?? "-");
 			foreach (var go in Engine.SceneObjects())
 			{
-				if (!go.activeInHierarchy)
+				if (!go.activeInHierarchy || FadedOut(go))
 				{
 					continue;
 				}
@@ -171,6 +171,22 @@ namespace Host
 				}
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>Whether a panel at or above the object has played its fade-out to the end: still
+		/// active, but not seen.</summary>
+		private static bool FadedOut(GameObject go)
+		{
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				var animator = t.GetComponent<Animator>();
+				if (animator != null && animator.GetCurrentAnimatorStateInfo(0).IsName("FadeOut")
+					&& animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 	}
 }
