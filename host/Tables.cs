@@ -35,7 +35,7 @@ namespace Host
 					}),
 				"gacha_", Make.Asset<GachaTable>("GachaTable",
 					"requiredCoins_", new[] { 100, 200, 300 },
-					"lotteryRateDatas_", new[] { 70, 95, 100 },
+					"lotteryRateDatas_", new[] { 70, 25, 5 },
 					"lotteryBallIdList_", new List<GachaRarityBallIdList>
 					{
 						new GachaRarityBallIdList { IdList = new List<int> { 2, 3, 4 } },
