@@ -2,6 +2,7 @@
 // runs frames at 30 per second of game time, and acts as a finger and the back key.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using DRATERIA;
@@ -33,7 +34,9 @@ namespace Host
 			shownState_ = null;
 			Engine.RegisterScene(SceneIndex.Root, SceneIndex.GetName(SceneIndex.Root), RootScene.Build);
 			Engine.RegisterScene(SceneIndex.Menu, SceneIndex.GetName(SceneIndex.Menu), MenuScene.Build);
+			Engine.RegisterScene(SceneIndex.Race, SceneIndex.GetName(SceneIndex.Race), RaceScene.Build);
 			Tables.RegisterBallModels();
+			Stages.Register();
 			Engine.LoadFirstScene(SceneIndex.Root);
 		}
 
@@ -168,6 +171,11 @@ namespace Host
 				if (digits != null)
 				{
 					sb.AppendFormat("  number {0}: {1}\n", go.name, digits.Value);
+				}
+				var gauge = go.GetComponent<Slider>();
+				if (gauge != null)
+				{
+					sb.AppendFormat(CultureInfo.InvariantCulture, "  gauge {0}: {1:0.00}\n", go.name, gauge.value);
 				}
 			}
 			return sb.ToString();

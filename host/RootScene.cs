@@ -77,6 +77,8 @@ namespace Host
 			Make.Add<RideOnBall>(character, "TargetBall", ball.transform);
 
 			Make.Add<MasterController>(master, "Character", character, "Ball", ball, "CameraPos", cameraPos.transform);
+			// The race's pause stops the rider and its ball.
+			Make.Add<CharacterPause>(master, "attribute_", Pause.Ingame);
 			return master;
 		}
 	}
