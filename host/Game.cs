@@ -145,7 +145,8 @@ namespace Host
 			Engine.PressBack();
 		}
 
-		/// <summary>What the player sees: scene and state, then each active button, text and number.</summary>
+		/// <summary>What the player sees: scene and state, then each active button, text, number and gauge
+		/// not faded out.</summary>
 		public static string ScreenText()
 		{
 			var sb = new StringBuilder();
@@ -160,7 +161,7 @@ namespace Host
 				if (button != null)
 				{
 					var sprite = button.image != null && button.image.sprite != null ? " " + button.image.sprite.name : "";
-					sb.AppendFormat("  button {0}{1}{2}\n", go.name, button.IsInteractable() ? "" : " (off)", sprite);
+					sb.AppendFormat("  button {0}{1}{2}\n", go.name, button.IsInteractable() && !Blocked(go) ? "" : " (off)", sprite);
 				}
 				var text = go.GetComponent<Text>();
 				if (text != null && !string.IsNullOrEmpty(text.text))
@@ -179,6 +180,20 @@ namespace Host
 				}
 			}
 			return sb.ToString();
+		}
+
+		/// <summary>A CanvasGroup over the object takes input away (a panel's DisableContent).</summary>
+		private static bool Blocked(GameObject go)
+		{
+			for (var t = go.transform; t != null; t = t.parent)
+			{
+				var group = t.GetComponent<CanvasGroup>();
+				if (group != null && (!group.interactable || !group.blocksRaycasts))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 
 		/// <summary>Whether a panel at or above the object has played its fade-out to the end: still

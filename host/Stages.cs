@@ -77,7 +77,7 @@ namespace Host
 				finish.gameObject.AddComponent<GimmickOpeningFinish>();
 			});
 			var line = Coins(name + "_coins_line", new Vector3(0f, 0f, 12f), new Vector3(0f, 0f, 24f), new Vector3(0f, 0f, 36f), new Vector3(0f, 0f, 48f));
-			var zigzag = Coins(name + "_coins_zigzag", new Vector3(0f, 0f, 12f), new Vector3(0f, 0f, 24f), new Vector3(-6f, 0f, 36f), new Vector3(-6f, 0f, 48f));
+			var zigzag = Coins(name + "_coins_zigzag", new Vector3(0f, 0f, 12f), new Vector3(0f, 0f, 24f), new Vector3(6f, 0f, 36f), new Vector3(6f, 0f, 48f));
 
 			var first = Tile<HandG_curve_l_big_Script>(name + "_start", 0, opening, opening);
 			var left = Tile<HandG_curve_l_big_Script>(name + "_road_l", 1, line, zigzag);

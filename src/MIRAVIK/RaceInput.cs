@@ -1,12 +1,11 @@
 using UnityEngine;
 
-
 namespace MIRAVIK
 {
 	/// <summary>
-	/// レースシーン用のタッチ入力を行うクラス.
-	/// While a finger is down, its horizontal drag from where it went down is the turn, handed on
-	/// every frame; lifting it ends the turn. RaceController switches this object on for play.
+	/// The race scene's touch input. While a finger is down, its horizontal drag from where it went
+	/// down is the turn, handed on every frame; lifting it ends the turn. RaceController switches
+	/// this object on for play.
 	/// </summary>
 	public class RaceInput : TouchInterfaceBase
 	{
@@ -18,16 +17,18 @@ namespace MIRAVIK
 
 		//------------------------------------------------------------------------------.
 		/// <summary>
-		/// 入力の取得.
+		/// Hands the touch of this frame on as the turn.
 		/// </summary>
 		protected override void UpdateInput()
 		{
-			if (!inputInfo_.isValid || RaceController.Instance == null) {
+			if (!inputInfo_.isValid || RaceController.Instance == null)
+			{
 				return;
 			}
 
 			RaceController.RaceEventReceiver receiver = RaceController.Instance.RaceEventRaceiver;
-			switch (inputInfo_.phase) {
+			switch (inputInfo_.phase)
+			{
 			case TouchPhase.Began:
 				beganPosition_ = inputInfo_.position;
 				receiver.InputTurn(0f, false);
