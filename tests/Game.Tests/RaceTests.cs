@@ -186,6 +186,7 @@ namespace Game.Tests
 			WaitFor("Ingame");
 			Assert.True(Rider.IsRanning());
 			Assert.False(Status.IsIngameFinish);
+			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]
@@ -256,6 +257,7 @@ namespace Game.Tests
 			Tap("Menu");
 			Host.Game.Wait(2f);
 			Assert.Equal("StageSelect", State);
+			Assert.Empty(Engine.Errors);
 		}
 
 		[Fact]
