@@ -8,17 +8,15 @@ namespace Host
 	{
 		public const float Fade = 0.3f;
 
-		/// <summary>Menu and race panels: FadeIn, Idle, FadeOut ending with ContentFinish; with hide, a
-		/// panel left active after its fade-out rests Hidden (the screen shows nothing of it).</summary>
-		public static AnimatorController Content(bool hide = false)
+		/// <summary>Menu and race panels: FadeIn, Idle, FadeOut ending with ContentFinish.</summary>
+		public static AnimatorController Content()
 		{
-			var controller = new AnimatorController()
+			return new AnimatorController()
 				.State("FadeIn", Fade, next: "Idle")
 				.State("Idle", 1f)
-				.State("FadeOut", Fade, evt: "ContentFinish", next: hide ? "Hidden" : null)
+				.State("FadeOut", Fade, evt: "ContentFinish")
 				.Trigger("OnFadeIn", "FadeIn")
 				.Trigger("OnFadeOut", "FadeOut");
-			return hide ? controller.State("Hidden", 1f) : controller;
 		}
 
 		/// <summary>The curtain between scenes.</summary>

@@ -53,7 +53,7 @@ namespace Host
 			var race = Make.Add<RaceController>(controllerObject, "raceCamera_", raceCamera, "raceInput_", input, "bbaObject_", bba);
 
 			var hud = Hud(canvas, race);
-			var totalCoin = Panel<ContentTotalCoinController>("ContentTotalCoin", canvas);
+			var totalCoin = Make.Panel<ContentTotalCoinController>("ContentTotalCoin", canvas);
 			Make.Set(totalCoin, "coinValue_", Make.Digits("TotalCoins", totalCoin.gameObject, 7));
 			Make.Set(opening, "content_", hud);
 			Make.Set(ready, "content_", hud);
@@ -74,28 +74,26 @@ namespace Host
 		/// events the states wait on.</summary>
 		private static GameObject Hud(GameObject canvas, RaceController race)
 		{
-			var hud = Panel<ContentIngameController>("ContentIngame", canvas);
+			var hud = Make.Panel<ContentIngameController>("ContentIngame", canvas);
 			var go = hud.gameObject;
 			go.GetComponent<Animator>().controller = new AnimatorController()
-				.State("Hidden", 1f)
 				.State("FadeIn", Controllers.Fade, next: "Idle")
 				.State("Idle", 1f)
 				.State("Tutorial", Tutorial, evt: "ContentTutorialAnimeFinish", next: "Idle")
 				.State("Start", Countdown, evt: "ContentStartAnimeFinish", next: "Idle")
 				.State("Continue", Countdown, evt: "ContentStartAnimeFinish", next: "Idle")
-				.State("FadeOut", Controllers.Fade, evt: "ContentFinish", next: "Hidden")
+				.State("FadeOut", Controllers.Fade, evt: "ContentFinish")
 				.Trigger("OnFadeIn", "FadeIn")
 				.Trigger("OnTutorial", "Tutorial")
 				.Trigger("OnStart", "Start")
 				.Trigger("OnContinue", "Continue")
 				.Trigger("OnFadeOut", "FadeOut");
-			// The combo count shows only through its Animator.
+			// The combo count shows only through its Animator, faded out until a coin.
 			var combo = Make.Digits("Combo", go, 3);
 			Make.Animator(combo.gameObject, new AnimatorController()
-				.State("Hidden", 1f)
+				.State("FadeOut", Controllers.Fade)
 				.State("FadeIn", Controllers.Fade, next: "Idle")
 				.State("Idle", 1f)
-				.State("FadeOut", Controllers.Fade, next: "Hidden")
 				.Trigger("FadeIn", "FadeIn")
 				.Trigger("Idle", "Idle")
 				.Trigger("FadeOut", "FadeOut"));
@@ -120,14 +118,6 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>A race panel, resting Hidden once faded out.</summary>
-		private static T Panel<T>(string name, GameObject canvas) where T : Component
-		{
-			var panel = Make.Panel<T>(name, canvas);
-			panel.GetComponent<Animator>().controller = Controllers.Content(true);
-			return panel;
-		}
-
 		private static Slider Gauge(string name, GameObject parent)
 		{
 			return Make.Add<Slider>(Make.Object(name, parent));
@@ -137,7 +127,7 @@ namespace Host
 		/// entry, which must not take its own buttons away.</summary>
 		private static GameObject PausePanel(GameObject canvas, PauseState state)
 		{
-			var panel = Panel<ContentController>("ContentPause", canvas);
+			var panel = Make.Panel<ContentController>("ContentPause", canvas);
 			Make.Set(panel, "canvasGroup_", null);
 			var go = panel.gameObject;
 			Make.Text("Message", go, "Paused");
@@ -148,14 +138,13 @@ namespace Host
 
 		private static GameObject GameOverPanel(GameObject canvas)
 		{
-			var panel = Panel<ContentGameOverController>("ContentGameOver", canvas);
+			var panel = Make.Panel<ContentGameOverController>("ContentGameOver", canvas);
 			var go = panel.gameObject;
 			go.GetComponent<Animator>().controller = new AnimatorController()
-				.State("Hidden", 1f)
 				.State("FadeIn", Controllers.Fade, evt: "ContentBlackOut", next: "GameOver")
 				.State("GameOver", GameOverShow, evt: "ContentFinishGameOver", next: "Idle")
 				.State("Idle", 1f)
-				.State("FadeOut", Controllers.Fade, evt: "ContentFinish", next: "Hidden")
+				.State("FadeOut", Controllers.Fade, evt: "ContentFinish")
 				.Trigger("OnFadeIn", "FadeIn")
 				.Trigger("OnFadeOut", "FadeOut");
 			Make.Text("Message", go, "Caught!");
@@ -164,7 +153,7 @@ namespace Host
 
 		private static GameObject ContinuePanel(GameObject canvas, ContinueState state)
 		{
-			var panel = Panel<ContentContinueController>("ContentContinue", canvas);
+			var panel = Make.Panel<ContentContinueController>("ContentContinue", canvas);
 			var go = panel.gameObject;
 			Make.Text("Price", go, MasterTableObject.Instance.Race.ContinueCoin + " coins to go on");
 			Make.Set(panel,
@@ -184,9 +173,9 @@ namespace Host
 		/// these names under Canvas).</summary>
 		private static GameObject ResultPanel(string name, GameObject canvas, ResultState state)
 		{
-			var panel = Panel<ContentResultController>(name, canvas);
+			var panel = Make.Panel<ContentResultController>(name, canvas);
 			var go = panel.gameObject;
-			go.GetComponent<Animator>().controller = Controllers.Content(true).Trigger("OnFadeInHighScore", "FadeIn");
+			go.GetComponent<Animator>().controller = Controllers.Content().Trigger("OnFadeInHighScore", "FadeIn");
 			if (name.EndsWith("_clear"))
 			{
 				Make.Text("Message", go, "New high score!");
@@ -223,15 +212,14 @@ namespace Host
 		/// after the last, fades the story out.</summary>
 		private static GameObject Story(GameObject canvas)
 		{
-			var story = Panel<ContentResultStoryController>("ContentStory", canvas);
+			var story = Make.Panel<ContentResultStoryController>("ContentStory", canvas);
 			var go = story.gameObject;
 			go.GetComponent<Animator>().controller = new AnimatorController()
-				.State("Hidden", 1f)
 				.State("FadeIn", Controllers.Fade, evt: "OnIdleStartEvent", next: "Idle")
 				.State("Idle", 1f)
 				.State("ChangeText", Controllers.Fade, evt: "OnChangeTextEvent", next: "ChangeTextIn")
 				.State("ChangeTextIn", Controllers.Fade, evt: "OnIdleStartEvent", next: "Idle")
-				.State("FadeOut", Controllers.Fade, evt: "OnFinishEvent", next: "Hidden")
+				.State("FadeOut", Controllers.Fade, evt: "OnFinishEvent")
 				.Trigger("FadeIn", "FadeIn")
 				.Trigger("ChangeText", "ChangeText")
 				.Trigger("FadeOut", "FadeOut");
@@ -242,7 +230,7 @@ namespace Host
 
 		private static GameObject PlayCheck(GameObject canvas, ResultAnalysisState state)
 		{
-			var panel = Panel<ContentPlayCheckController>("ContentPlayCheck", canvas);
+			var panel = Make.Panel<ContentPlayCheckController>("ContentPlayCheck", canvas);
 			var go = panel.gameObject;
 			Make.Set(panel,
 				"scoreText_", Make.Text("AnalysisScore", go),
