@@ -150,7 +150,8 @@ namespace Game.Tests
 			BallSelectWith(150, 0);
 			Assert.Equal(100, Host.Game.Find("GachaPrice").GetComponent<BitmapDigit>().Value);
 
-			Tap("Gacha");
+			Assert.True(Host.Game.Tap("Gacha"));
+			Host.Game.Frame();
 			Assert.True(Canvas.IsGachaPeformancing());
 			Assert.False(Host.Game.Find("Decide").GetComponent<Button>().interactable);
 			Host.Game.Wait(4f);
