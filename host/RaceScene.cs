@@ -204,7 +204,8 @@ namespace Host
 				"rankUpBonusIcon_", Make.Text("RankUpBonus", go, "BONUS UP!").gameObject,
 				"retryBtn_", Make.Button("Retry", go, state, "PressRetryButton").gameObject,
 				"backMenuBtn_", Make.Button("Menu", go, state, "PressMenuSceneButton").gameObject,
-				"playCheckBtn_", Make.Button("Analysis", go, state, "PressResultAnalysisButton").gameObject);
+				"playCheckBtn_", Make.Button("Analysis", go, state, "PressResultAnalysisButton").gameObject,
+				"adsBtn_", Make.Button("Ads", go, state, "PressUnityAdsButton").gameObject);
 			return go;
 		}
 

@@ -99,6 +99,8 @@ namespace DRATERIA
       private GameObject backMenuBtn_;
       [SerializeField]
       private GameObject retryBtn_;
+      [SerializeField]
+      private GameObject adsBtn_;
 
       [SerializeField]
       private BitmapDigit bitmapCurrentMileage_;
@@ -254,6 +256,10 @@ namespace DRATERIA
         if (playCheckBtn_)
         {
           playCheckBtn_.SetActive(visible);
+        }
+        if (adsBtn_)
+        {
+          adsBtn_.SetActive(visible && adsVisible);
         }
       }
 

@@ -35,37 +35,6 @@ namespace Game.Tests
 			return Host.Game.Find(name).GetComponent<Text>().text;
 		}
 
-		/// <summary>Boots, lets the save be prepared, and starts Little Red's stage from stage select.</summary>
-		private void StartRace(Action<ApplicationData> save = null)
-		{
-			Boot();
-			AppData.FinishTutorial();
-			save?.Invoke(AppData);
-			Tap("Start");
-			Assert.True(Host.Game.Tap("LittleRed"));
-			WaitFor("Opening");
-			while (!Host.Game.InputEnabled)
-			{
-				Host.Game.Frame();
-			}
-		}
-
-		/// <summary>Runs frames until the race reaches the state; the states passed on the way.</summary>
-		private static List<string> WaitFor(string state, float seconds = 20f)
-		{
-			var passed = new List<string>();
-			for (float t = 0f; t < seconds && State != state; t += Host.Game.FrameTime)
-			{
-				Host.Game.Frame();
-				if (passed.Count == 0 || passed[passed.Count - 1] != State)
-				{
-					passed.Add(State);
-				}
-			}
-			Assert.Equal(state, State);
-			return passed;
-		}
-
 		[Fact]
 		public void TheChosenStageStartsWithTheTutorialThenTheOpeningFinishAndTheCountdownStartPlay()
 		{

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using MIRAVIK;
+using Xunit;
 using Host;
 using UnityEngine;
 
@@ -27,6 +30,37 @@ namespace Game.Tests
 		{
 			Xunit.Assert.True(Host.Game.Tap(name), "no active " + name + " to tap");
 			Host.Game.Wait(1f);
+		}
+
+		/// <summary>Boots, lets the save be prepared, and starts Little Red's stage from stage select.</summary>
+		protected void StartRace(Action<ApplicationData> save = null)
+		{
+			Boot();
+			ApplicationManager.Instance.AppData.FinishTutorial();
+			save?.Invoke(ApplicationManager.Instance.AppData);
+			Tap("Start");
+			Assert.True(Host.Game.Tap("LittleRed"));
+			WaitFor("Opening");
+			while (!Host.Game.InputEnabled)
+			{
+				Host.Game.Frame();
+			}
+		}
+
+		/// <summary>Runs frames until the race reaches the state; the states passed on the way.</summary>
+		protected static List<string> WaitFor(string state, float seconds = 20f)
+		{
+			var passed = new List<string>();
+			for (float t = 0f; t < seconds && State != state; t += Host.Game.FrameTime)
+			{
+				Host.Game.Frame();
+				if (passed.Count == 0 || passed[passed.Count - 1] != State)
+				{
+					passed.Add(State);
+				}
+			}
+			Assert.Equal(state, State);
+			return passed;
 		}
 
 		protected static string State
