@@ -40,7 +40,7 @@ namespace Host
 			// The stage's music comes with its setting table.
 			Make.Add<AudioResources>(controllerObject, "seDatas_", new AudioResources.SeData[0], "bgmDatas_", new AudioResources.BgmData[0]);
 			Make.Add<StageManager>(controllerObject, "stageRoot_", Make.Object("StageRoot"));
-			controllerObject.AddComponent<BossManager>();
+			Make.Add<BossManager>(controllerObject, "bossBonusToastPrefab_", BossBonusToast(), "bossBonusToastParent_", canvas.transform);
 			Make.Add<ToastManager>(controllerObject, "toastPrefab_", Toasts(), "canvas_", canvasComponent);
 			var opening = controllerObject.AddComponent<OpeningState>();
 			var ready = controllerObject.AddComponent<ReadyState>();
@@ -97,6 +97,11 @@ namespace Host
 				.Trigger("FadeIn", "FadeIn")
 				.Trigger("Idle", "Idle")
 				.Trigger("FadeOut", "FadeOut"));
+			// The level shows "at max" only once it reaches the stage's last level.
+			var levelAtMax = Make.Digits("LevelAtMax", go, 2);
+			var maxLevelAtMax = Make.Digits("MaxLevelAtMax", go, 2);
+			levelAtMax.gameObject.SetActive(false);
+			maxLevelAtMax.gameObject.SetActive(false);
 			Make.Set(hud,
 				"mileage_", Make.Digits("Mileage", go, 6),
 				"score_", Make.Digits("Score", go, 7),
@@ -104,16 +109,17 @@ namespace Host
 				"coin_", Make.Digits("Coins", go, 5),
 				"combo_", combo,
 				"nowLevel_", Make.Digits("Level", go, 2),
-				"nowLevelMax_", Make.Digits("LevelAtMax", go, 2),
+				"nowLevelMax_", levelAtMax,
 				"maxLevel_", Make.Digits("MaxLevel", go, 2),
-				"maxLevelMax_", Make.Digits("MaxLevelAtMax", go, 2),
+				"maxLevelMax_", maxLevelAtMax,
 				"gauge_", Gauge("PursuerGap", go),
 				"darkGauge_", Gauge("PursuerLimit", go),
 				"alertCanvas_", Make.Object("Alert", go).AddComponent<CanvasGroup>(),
 				"coinDashButton_", Make.Button("Dash", go, hud, "OnCoinDash"),
 				"coinGaugeEffect_", Make.Object("DashEffect", go),
 				"newImage_", Make.Text("NewHighScore", go, "NEW").gameObject,
-				"gimmickSplash_", new GameObject[0]);
+				"gimmickPoisonScreen_", GimmickScreen<GimmickPoisonScreen>("PoisonScreen", go, "Poison mist!"),
+				"gimmickSplash_", new[] { GimmickScreen<GimmickSplash>("SplashScreen", go, "Splash!") });
 			Make.Button("Pause", go, race, "OnPauseButton");
 			return go;
 		}
@@ -246,20 +252,60 @@ namespace Host
 			return go;
 		}
 
-		/// <summary>ToastManager's slots: the target mileage and the beaten high score. The level-up and
-		/// boss-opening slots are filled by the stage's level-ups and bosses.</summary>
-		private static GameObject[] Toasts()
+		/// <summary>A screen over the race that a gimmick shows and hides, playing Start and then End.</summary>
+		private static GameObject GimmickScreen<T>(string name, GameObject hud, string text) where T : Component
 		{
-			return new[] { Toast("ToastRaceTarget", "{0} m reached!"), Toast("ToastHighScore", "High score {0} beaten!"), null, null };
+			var go = Make.Object(name, hud, false);
+			Make.Animator(go, new AnimatorController().State("Start", Controllers.Fade).State("End", Controllers.Fade));
+			Make.Text("Message", go, text);
+			go.AddComponent<T>();
+			return go;
 		}
 
-		private static GameObject Toast(string name, string format)
+		/// <summary>ToastManager's slots: the target mileage, the beaten high score and the level-up. The
+		/// boss-opening slot is filled by the stage's boss.</summary>
+		private static GameObject[] Toasts()
+		{
+			return new[] { Toast("ToastRaceTarget", "{0} m reached!"), Toast("ToastHighScore", "High score {0} beaten!"), NumberToast<LevelUpController>("ToastLevelUp", "Level up!"), null };
+		}
+
+		public const float ToastTime = 2f;
+
+		public static GameObject Toast(string name, string format)
 		{
 			return Engine.Prefab(name, go =>
 			{
-				Make.Animator(go, new AnimatorController().State("InOut", 2f));
+				Make.Animator(go, new AnimatorController().State("InOut", ToastTime));
 				Make.Add<ToastController>(go, "text_", Make.Text("Toast", go), "stringFormat_", format);
 			});
+		}
+
+		/// <summary>A toast whose number a SpriteNumber shows, digit by digit.</summary>
+		private static GameObject NumberToast<T>(string name, string text) where T : ToastControllerBase
+		{
+			return Engine.Prefab(name, go =>
+			{
+				Make.Animator(go, new AnimatorController().State("InOut", ToastTime));
+				Make.Text(name.Substring("Toast".Length), go, text);
+				var sprites = new Sprite[10];
+				for (int i = 0; i < sprites.Length; i++)
+				{
+					sprites[i] = Make.Sprite("toast_number_" + i);
+				}
+				var number = Make.Object(name.Substring("Toast".Length) + "Number", go);
+				for (int i = 0; i < 4; i++)
+				{
+					Make.Object("Digit", number).AddComponent<Image>();
+				}
+				Make.Add<SpriteNumber>(number, "sprite_", sprites);
+				go.AddComponent<T>();
+			});
+		}
+
+		/// <summary>The bonus of a finished boss, shown under the canvas by BossManager.</summary>
+		private static GameObject BossBonusToast()
+		{
+			return NumberToast<BossBonusController>("ToastBossBonus", "Boss bonus!");
 		}
 	}
 }
