@@ -18,6 +18,7 @@ namespace Host
 
 		private static string shownScene_;
 		private static string shownState_;
+		private static readonly HashSet<int> shownPopUps_ = new HashSet<int>();
 
 		/// <summary>What changes of scene and state are told to; the console by default.</summary>
 		public static Action<string> Out = Console.WriteLine;
@@ -32,6 +33,7 @@ namespace Host
 			Application.streamingAssetsPath = System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 			shownScene_ = null;
 			shownState_ = null;
+			shownPopUps_.Clear();
 			Engine.RegisterScene(SceneIndex.Root, SceneIndex.GetName(SceneIndex.Root), RootScene.Build);
 			Engine.RegisterScene(SceneIndex.Menu, SceneIndex.GetName(SceneIndex.Menu), MenuScene.Build);
 			Engine.RegisterScene(SceneIndex.Race, SceneIndex.GetName(SceneIndex.Race), RaceScene.Build);
@@ -50,6 +52,16 @@ namespace Host
 				shownScene_ = scene;
 				shownState_ = state;
 				Out(string.Format("[{0} / {1}]", scene, state ?? "-"));
+			}
+			// A toast or a boss that comes up is told with what it shows.
+			foreach (var go in Engine.SceneObjects())
+			{
+				if (go.activeInHierarchy && (go.GetComponent<ToastControllerBase>() != null || go.GetComponent<GimmickBossBase>() != null)
+					&& shownPopUps_.Add(go.GetInstanceID()))
+				{
+					var shows = ScreenText(go).Trim().Replace("\n  ", ", ");
+					Out(string.Format("[{0} appears{1}]", go.name.Replace("(Clone)", ""), shows.Length > 0 ? ": " + shows : ""));
+				}
 			}
 		}
 
@@ -151,8 +163,20 @@ namespace Host
 		{
 			var sb = new StringBuilder();
 			sb.AppendFormat("scene {0}, state {1}\n", Engine.ActiveSceneName, State ?? "-");
+			sb.Append(ScreenText(null));
+			return sb.ToString();
+		}
+
+		/// <summary>Each active button, text, number and gauge not faded out, of the scenes or under root.</summary>
+		private static string ScreenText(GameObject root)
+		{
+			var sb = new StringBuilder();
 			foreach (var go in Engine.SceneObjects())
 			{
+				if (root != null && !go.transform.IsChildOf(root.transform))
+				{
+					continue;
+				}
 				if (!go.activeInHierarchy || FadedOut(go))
 				{
 					continue;
@@ -172,6 +196,11 @@ namespace Host
 				if (digits != null)
 				{
 					sb.AppendFormat("  number {0}: {1}\n", go.name, digits.Value);
+				}
+				var sprites = go.GetComponent<SpriteNumber>();
+				if (sprites != null)
+				{
+					sb.AppendFormat("  number {0}: {1}\n", go.name, sprites.Value);
 				}
 				var gauge = go.GetComponent<Slider>();
 				if (gauge != null)
