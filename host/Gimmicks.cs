@@ -96,7 +96,7 @@ namespace Host
 				Layout("narrow", go =>
 				{
 					Box("restrict", go, new Vector3(0f, Stages.BallHeight, 30f), new Vector3(30f, 6f, 40f), true).AddComponent<GimmickRestrictMoveRange>();
-					foreach (var x in new[] { -8f, 8f })
+					foreach (var x in new[] { -7.5f, 7.5f })
 					{
 						Box("wall", go, new Vector3(x, Stages.BallHeight, 30f), new Vector3(1f, 6f, 40f), false).AddComponent<MaptipCollisionRouteWall>();
 					}

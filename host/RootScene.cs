@@ -72,7 +72,8 @@ namespace Host
 			{
 				Make.Object((string)key.GetValue(null), particles).AddComponent<ParticleSystem>();
 			}
-			Make.Object("Body", character).AddComponent<SkinnedMeshRenderer>();
+			// Its material takes the ambient colour MasterController gives it (a tunnel tints it).
+			Make.Add<SkinnedMeshRenderer>(Make.Object("Body", character), "materials_", new[] { new Material { name = "body" } });
 			character.AddComponent<FigureController>();
 			Make.Add<RideOnBall>(character, "TargetBall", ball.transform);
 
