@@ -310,26 +310,24 @@ namespace Game.Tests
 		/// <summary>A road with nothing on it and the stage's boss at once, with no attacks.</summary>
 		private static void BossAtOnce(StageDataObject data)
 		{
+			Quiet(data);
+			foreach (var tile in data.Maptips)
 			{
-				Quiet(data);
-				foreach (var tile in data.Maptips)
+				var script = tile.GetComponent<MaptipScriptBase>();
+				var list = (GameObject[])Make.Get(script, "PlacementDataList_");
+				if (tile.ID == Stages.BossId)
 				{
-					var script = tile.GetComponent<MaptipScriptBase>();
-					var list = (GameObject[])Make.Get(script, "PlacementDataList_");
-					if (tile.ID == Stages.BossId)
-					{
-						Make.Set(script, "PlacementDataList_", new[] { list[0], Engine.Prefab("nothing") });
-					}
-					else if (tile.ID != Stages.StartId)
-					{
-						Make.Set(script, "PlacementDataList_", new GameObject[0]);
-					}
+					Make.Set(script, "PlacementDataList_", new[] { list[0], Engine.Prefab("nothing") });
 				}
-				Make.Set(data, "bossDataArray_", new[]
+				else if (tile.ID != Stages.StartId)
 				{
-					new StageDataObject.BossData_ { Mileage = 0, Bonus = Stages.BossBonus, AttackCount = 0, Attack = new[] { Gimmicks.BossAttack(StageType.Alice) } },
-				});
+					Make.Set(script, "PlacementDataList_", new GameObject[0]);
+				}
 			}
+			Make.Set(data, "bossDataArray_", new[]
+			{
+				new StageDataObject.BossData_ { Mileage = 0, Bonus = Stages.BossBonus, AttackCount = 0, Attack = new[] { Gimmicks.BossAttack(StageType.Alice) } },
+			});
 		}
 
 		[Fact]
