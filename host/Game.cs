@@ -157,8 +157,8 @@ namespace Host
 			Engine.PressBack();
 		}
 
-		/// <summary>What the player sees: scene and state, then each active button, text, number and gauge
-		/// not faded out.</summary>
+		/// <summary>What the player sees: scene and state, then each active button, text, number, boss and
+		/// gauge not faded out.</summary>
 		public static string ScreenText()
 		{
 			var sb = new StringBuilder();
@@ -167,7 +167,7 @@ namespace Host
 			return sb.ToString();
 		}
 
-		/// <summary>Each active button, text, number and gauge not faded out, of the scenes or under root.</summary>
+		/// <summary>Each active button, text, number, boss and gauge not faded out, of the scenes or under root.</summary>
 		private static string ScreenText(GameObject root)
 		{
 			var sb = new StringBuilder();
@@ -201,6 +201,10 @@ namespace Host
 				if (sprites != null)
 				{
 					sb.AppendFormat("  number {0}: {1}\n", go.name, sprites.Value);
+				}
+				if (go.GetComponent<GimmickBossBase>() != null)
+				{
+					sb.AppendFormat("  boss {0}\n", go.name.Replace("(Clone)", ""));
 				}
 				var gauge = go.GetComponent<Slider>();
 				if (gauge != null)

@@ -348,6 +348,7 @@ namespace Game.Tests
 			Assert.Equal(Stages.BossId, Stage.CurrentMaptip.ID);
 			Assert.NotNull(Host.Game.Find("ToastBossOpening(Clone)"));
 			var witch = Host.Game.Find("witch(Clone)");
+			Assert.Contains("boss witch", Host.Game.ScreenText());
 			Host.Game.Wait(1.5f);
 			Assert.InRange(Ahead(witch), 55f, 65f);
 			Assert.True(Playing("bgm_bosshanselandgretel"));
