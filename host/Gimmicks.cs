@@ -31,8 +31,7 @@ namespace Host
 				Layout("slow_area", go =>
 				{
 					var area = Box("slow", go, new Vector3(0f, Stages.BallHeight, 30f), new Vector3(30f, 6f, 20f), true);
-					Make.Add<GimmickSlow>(area, "bushData_", Make.Asset<BushDataObject>("Slow",
-						"declineRate_", 20f, "maxSpeedBushInside_", BushMaxSpeed, "minSpeedBushInside_", 15f));
+					Make.Add<GimmickSlow>(area, "bushData_", Bush("Slow"));
 				}),
 				Layout("stop", go => Stop<GimmickStop>(Obstacle("stop", go, 30f))),
 				Layout("fallen_tree", go =>
@@ -121,6 +120,12 @@ namespace Host
 					Stop<GimmickSwingTree>(tree, "apple_", apples);
 				}),
 			};
+		}
+
+		/// <summary>How a bush or a slow area holds the ball's speed down.</summary>
+		public static BushDataObject Bush(string name)
+		{
+			return Make.Asset<BushDataObject>(name, "declineRate_", 20f, "maxSpeedBushInside_", BushMaxSpeed, "minSpeedBushInside_", 15f);
 		}
 
 		/// <summary>The boss tile's first placement: the switch that brings the boss.</summary>

@@ -39,17 +39,21 @@ namespace Host
 
 		/// <summary>The story stages' level-up marks (every one a level, some a tunnel or a change of the time of
 		/// day) and their boss.</summary>
-		public static readonly StageDataObject.LevelUpData_[] LevelUps =
+		public static StageDataObject.LevelUpData_[] LevelUps()
 		{
-			new StageDataObject.LevelUpData_ { Mileage = 50, TimeChange = true },
-			new StageDataObject.LevelUpData_ { Mileage = 200, Tunnel = true },
-			new StageDataObject.LevelUpData_ { Mileage = 350, TimeChange = true },
-			new StageDataObject.LevelUpData_ { Mileage = 500 },
-			new StageDataObject.LevelUpData_ { Mileage = 650, Tunnel = true, TimeChange = true },
-			new StageDataObject.LevelUpData_ { Mileage = 800 },
-			new StageDataObject.LevelUpData_ { Mileage = 950 },
-			new StageDataObject.LevelUpData_ { Mileage = 1100, TimeChange = true },
-		};
+			return new[]
+			{
+				new StageDataObject.LevelUpData_ { Mileage = 50, TimeChange = true },
+				new StageDataObject.LevelUpData_ { Mileage = 200, Tunnel = true },
+				new StageDataObject.LevelUpData_ { Mileage = 350, TimeChange = true },
+				new StageDataObject.LevelUpData_ { Mileage = 500 },
+				new StageDataObject.LevelUpData_ { Mileage = 650, Tunnel = true, TimeChange = true },
+				new StageDataObject.LevelUpData_ { Mileage = 800 },
+				new StageDataObject.LevelUpData_ { Mileage = 950 },
+				new StageDataObject.LevelUpData_ { Mileage = 1100, TimeChange = true },
+			};
+		}
+
 		public const double BossMileage = 500;
 		public const int BossBonus = 100, BossAttacks = 4;
 
@@ -152,8 +156,7 @@ namespace Host
 				var bush = Make.Object("bush", go);
 				bush.transform.localPosition = new Vector3(0f, BallHeight, BushZ);
 				Make.Add<BoxCollider>(bush, "size_", new Vector3(30f, 6f, 20f));
-				Make.Add<MaptipCollisionBush>(bush, "bushData_", Make.Asset<BushDataObject>("Bush",
-					"declineRate_", 20f, "maxSpeedBushInside_", 25f, "minSpeedBushInside_", 15f));
+				Make.Add<MaptipCollisionBush>(bush, "bushData_", Gimmicks.Bush("Bush"));
 			});
 			var boss = Tile<HandG_boss_Script>(name + "_boss", BossId, null, Gimmicks.BossSwitch(), line);
 
@@ -185,7 +188,7 @@ namespace Host
 				"firstMaptip_", 0,
 				"maps_", new[] { first, left, right, tunnel, levelUp, boss },
 				"goalMilageArray_", new double[0],
-				"levelUpDataArray_", story ? Copy(LevelUps) : new StageDataObject.LevelUpData_[0],
+				"levelUpDataArray_", story ? LevelUps() : new StageDataObject.LevelUpData_[0],
 				"bossDataArray_", story
 					? new[] { new StageDataObject.BossData_ { Mileage = BossMileage, Bonus = BossBonus, AttackCount = BossAttacks, Attack = new[] { Gimmicks.BossAttack(stage) } } }
 					: new StageDataObject.BossData_[0]);
@@ -195,16 +198,6 @@ namespace Host
 				data.BossOpeningToastPrefab = RaceScene.Toast("ToastBossOpening", stage == StageType.Alice ? "The Red Queen is coming!" : "The witch is coming!");
 			}
 			return data;
-		}
-
-		private static StageDataObject.LevelUpData_[] Copy(StageDataObject.LevelUpData_[] marks)
-		{
-			var copy = new StageDataObject.LevelUpData_[marks.Length];
-			for (int i = 0; i < marks.Length; i++)
-			{
-				copy[i] = new StageDataObject.LevelUpData_ { Mileage = marks[i].Mileage, Tunnel = marks[i].Tunnel, TimeChange = marks[i].TimeChange };
-			}
-			return copy;
 		}
 
 		/// <summary>count placements: the two coin layouts, then the gimmick layouts in turn.</summary>

@@ -104,7 +104,7 @@ namespace Game.Tests
 			{
 				PlainRoad(data);
 				// After the last mark, the time of day turns every 200 m.
-				Make.Set(data, "levelUpDataArray_", Stages.LevelUps.Take(2).ToArray(), "changeTimeMilageStep_", 200.0);
+				Make.Set(data, "levelUpDataArray_", Stages.LevelUps().Take(2).ToArray(), "changeTimeMilageStep_", 200.0);
 			});
 
 			// The first mark: the level-up tile, its toast, the evening, and the bush that slows the ball.
