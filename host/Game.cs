@@ -53,13 +53,13 @@ namespace Host
 				shownState_ = state;
 				Out(string.Format("[{0} / {1}]", scene, state ?? "-"));
 			}
-			// A toast or a boss that comes up is told with what it shows.
+			// A boss or a toast that comes up is told, the toast with what it shows.
 			foreach (var go in Engine.SceneObjects())
 			{
-				if (go.activeInHierarchy && (go.GetComponent<ToastControllerBase>() != null || go.GetComponent<GimmickBossBase>() != null)
-					&& shownPopUps_.Add(go.GetInstanceID()))
+				bool toast = go.GetComponent<ToastControllerBase>() != null;
+				if (go.activeInHierarchy && (toast || go.GetComponent<GimmickBossBase>() != null) && shownPopUps_.Add(go.GetInstanceID()))
 				{
-					var shows = ScreenText(go).Trim().Replace("\n  ", ", ");
+					var shows = toast ? ScreenText(go).Trim().Replace("\n  ", ", ") : "";
 					Out(string.Format("[{0} appears{1}]", go.name.Replace("(Clone)", ""), shows.Length > 0 ? ": " + shows : ""));
 				}
 			}
