@@ -18,6 +18,7 @@ namespace Host
 
 		private static string shownScene_;
 		private static string shownState_;
+		private static readonly HashSet<int> shownPopUps_ = new HashSet<int>();
 
 		/// <summary>What changes of scene and state are told to; the console by default.</summary>
 		public static Action<string> Out = Console.WriteLine;
@@ -32,6 +33,7 @@ namespace Host
 			Application.streamingAssetsPath = System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 			shownScene_ = null;
 			shownState_ = null;
+			shownPopUps_.Clear();
 			Engine.RegisterScene(SceneIndex.Root, SceneIndex.GetName(SceneIndex.Root), RootScene.Build);
 			Engine.RegisterScene(SceneIndex.Menu, SceneIndex.GetName(SceneIndex.Menu), MenuScene.Build);
 			Engine.RegisterScene(SceneIndex.Race, SceneIndex.GetName(SceneIndex.Race), RaceScene.Build);
@@ -50,6 +52,16 @@ namespace Host
 				shownScene_ = scene;
 				shownState_ = state;
 				Out(string.Format("[{0} / {1}]", scene, state ?? "-"));
+			}
+			// A boss or a toast that comes up is told, the toast with what it shows.
+			foreach (var go in Engine.SceneObjects())
+			{
+				bool toast = go.GetComponent<ToastControllerBase>() != null;
+				if (go.activeInHierarchy && (toast || go.GetComponent<GimmickBossBase>() != null) && shownPopUps_.Add(go.GetInstanceID()))
+				{
+					var shows = toast ? ScreenText(go).Trim().Replace("\n  ", ", ") : "";
+					Out(string.Format("[{0} appears{1}]", go.name.Replace("(Clone)", ""), shows.Length > 0 ? ": " + shows : ""));
+				}
 			}
 		}
 
@@ -145,14 +157,26 @@ namespace Host
 			Engine.PressBack();
 		}
 
-		/// <summary>What the player sees: scene and state, then each active button, text, number and gauge
-		/// not faded out.</summary>
+		/// <summary>What the player sees: scene and state, then each active button, text, number, boss and
+		/// gauge not faded out.</summary>
 		public static string ScreenText()
 		{
 			var sb = new StringBuilder();
 			sb.AppendFormat("scene {0}, state {1}\n", Engine.ActiveSceneName, State ?? "-");
+			sb.Append(ScreenText(null));
+			return sb.ToString();
+		}
+
+		/// <summary>Each active button, text, number, boss and gauge not faded out, of the scenes or under root.</summary>
+		private static string ScreenText(GameObject root)
+		{
+			var sb = new StringBuilder();
 			foreach (var go in Engine.SceneObjects())
 			{
+				if (root != null && !go.transform.IsChildOf(root.transform))
+				{
+					continue;
+				}
 				if (!go.activeInHierarchy || FadedOut(go))
 				{
 					continue;
@@ -172,6 +196,15 @@ namespace Host
 				if (digits != null)
 				{
 					sb.AppendFormat("  number {0}: {1}\n", go.name, digits.Value);
+				}
+				var sprites = go.GetComponent<SpriteNumber>();
+				if (sprites != null)
+				{
+					sb.AppendFormat("  number {0}: {1}\n", go.name, sprites.Value);
+				}
+				if (go.GetComponent<GimmickBossBase>() != null)
+				{
+					sb.AppendFormat("  boss {0}\n", go.name.Replace("(Clone)", ""));
 				}
 				var gauge = go.GetComponent<Slider>();
 				if (gauge != null)
