@@ -28,8 +28,6 @@ namespace GooglePlayGames
 
 		public static bool DebugLogEnabled { get; set; }
 
-		/// <summary>Whether sign-in succeeds; true unless a test wants it to fail.</summary>
-		public static bool SignInSucceeds = true;
 
 		/// <summary>Best score per leaderboard id.</summary>
 		public static IReadOnlyDictionary<string, long> Scores { get { return scores_; } }
@@ -55,7 +53,6 @@ namespace GooglePlayGames
 			scores_.Clear();
 			achievements_.Clear();
 			DebugLogEnabled = false;
-			SignInSucceeds = true;
 		}
 
 		public ILocalUser localUser { get { return this; } }
@@ -69,11 +66,11 @@ namespace GooglePlayGames
 
 		public void Authenticate(Action<bool> callback, bool silent)
 		{
-			authenticated = SignInSucceeds;
-			Debug.LogFormat("PlayGames: sign-in{0} {1}", silent ? " (silent)" : "", authenticated ? "succeeded" : "failed");
+			authenticated = true;
+			Debug.LogFormat("PlayGames: sign-in{0} succeeded", silent ? " (silent)" : "");
 			if (callback != null)
 			{
-				callback(authenticated);
+				callback(true);
 			}
 		}
 

@@ -24,17 +24,12 @@ namespace UnityEngine.Advertisements
 		/// <summary>The result the next Show reports; Finished unless a host or test sets another.</summary>
 		public static ShowResult NextResult = ShowResult.Finished;
 
-		/// <summary>The game id given to Initialize, and how many ads were shown.</summary>
-		public static string GameId { get; private set; }
-		public static int ShowCount { get; private set; }
-
 		public static bool isSupported { get { return Application.platform == RuntimePlatform.Android; } }
 
 		public static bool isInitialized { get; private set; }
 
 		public static void Initialize(string gameId, bool testMode)
 		{
-			GameId = gameId;
 			isInitialized = true;
 			Debug.LogFormat("Ads: initialized {0}{1}", gameId, testMode ? " (test mode)" : "");
 		}
@@ -50,7 +45,6 @@ namespace UnityEngine.Advertisements
 			if (IsReady(zone))
 			{
 				result = NextResult;
-				++ShowCount;
 			}
 			Debug.LogFormat("Ads: show {0}: {1}", zone, result);
 			if (options != null && options.resultCallback != null)
@@ -59,12 +53,10 @@ namespace UnityEngine.Advertisements
 			}
 		}
 
-		/// <summary>Back to the start: not initialized, nothing shown, Finished next.</summary>
+		/// <summary>Back to the start: not initialized, Finished next.</summary>
 		public static void Reset()
 		{
 			NextResult = ShowResult.Finished;
-			GameId = null;
-			ShowCount = 0;
 			isInitialized = false;
 		}
 	}

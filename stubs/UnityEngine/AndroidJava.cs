@@ -32,19 +32,11 @@ namespace UnityEngine
 			{ "android.net.Uri", typeof(Android.AndroidUri) },
 		};
 
-		private static readonly Dictionary<string, Type> added_ = new Dictionary<string, Type>();
-
-		/// <summary>Adds (or replaces) a class for a host or test.</summary>
-		public static void Register(string javaName, Type type)
-		{
-			added_[javaName] = type;
-		}
-
 		public static Type Find(string javaName)
 		{
 			string name = javaName == null ? "" : javaName.Replace('/', '.');
 			Type type;
-			if (added_.TryGetValue(name, out type) || builtIn_.TryGetValue(name, out type))
+			if (builtIn_.TryGetValue(name, out type))
 			{
 				return type;
 			}
@@ -53,7 +45,7 @@ namespace UnityEngine
 
 		public static string NameOf(Type type)
 		{
-			foreach (var pair in added_.Concat(builtIn_))
+			foreach (var pair in builtIn_)
 			{
 				if (pair.Value == type)
 				{
@@ -63,10 +55,9 @@ namespace UnityEngine
 			return type.FullName;
 		}
 
-		/// <summary>Drops added classes and empties the replacements' state.</summary>
+		/// <summary>Empties the replacements' state.</summary>
 		public static void Reset()
 		{
-			added_.Clear();
 			Android.SePool.Reset();
 			Android.AndroidShare.Reset();
 		}

@@ -94,16 +94,6 @@ namespace UnityEngine
 			get { return controller_ != null && gameObject.activeInHierarchy; }
 		}
 
-		/// <summary>The current state's name, for a host that shows it.</summary>
-		public string CurrentStateName
-		{
-			get
-			{
-				Init();
-				return state_ != null ? state_.name : null;
-			}
-		}
-
 		public static int StringToHash(string name)
 		{
 			unchecked
@@ -140,11 +130,6 @@ namespace UnityEngine
 		public void SetBool(string name, bool value)
 		{
 			bools_[name] = value;
-		}
-
-		public bool GetBool(string name)
-		{
-			return bools_.TryGetValue(name, out var value) && value;
 		}
 
 		public void SetFloat(string name, float value)

@@ -308,11 +308,6 @@ namespace UnityEngine
 			return true;
 		}
 
-		internal static void AddOperation(AsyncOperation op)
-		{
-			operations_.Add(op);
-		}
-
 		private static void UpdateOperations()
 		{
 			foreach (var op in operations_.ToArray())
@@ -584,18 +579,6 @@ namespace UnityEngine
 				if (mb.started_ && mb.onEnabled_ && !mb.destroyed_)
 				{
 					Messages.Send(mb, message);
-				}
-			}
-		}
-
-		/// <summary>Sends a message with an argument to every running script (OnApplicationPause, say).</summary>
-		public static void BroadcastMessage(string message, object arg)
-		{
-			foreach (var mb in behaviours_.ToArray())
-			{
-				if (mb.onEnabled_ && !mb.destroyed_)
-				{
-					Messages.Send(mb, message, arg);
 				}
 			}
 		}

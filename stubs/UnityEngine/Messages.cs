@@ -37,11 +37,6 @@ namespace UnityEngine
 			return found;
 		}
 
-		internal static bool Has(MonoBehaviour target, string name)
-		{
-			return Find(target.GetType(), name) != null;
-		}
-
 		/// <summary>Runs the message if the script has it; true if it had it.</summary>
 		internal static bool Send(MonoBehaviour target, string name, object arg = null)
 		{

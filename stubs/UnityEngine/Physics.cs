@@ -107,7 +107,6 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		[SerializeField] private bool useGravity_ = true;
-		[SerializeField] private bool isKinematic_;
 		private bool sleeping_;
 
 		public Vector3 velocity { get; set; }
@@ -117,12 +116,6 @@ namespace UnityEngine
 		{
 			get { return useGravity_; }
 			set { useGravity_ = value; }
-		}
-
-		public bool isKinematic
-		{
-			get { return isKinematic_; }
-			set { isKinematic_ = value; }
 		}
 
 		/// <summary>Only a velocity change has an effect, on velocity; nothing moves bodies here.</summary>
@@ -182,11 +175,6 @@ namespace UnityEngine
 	{
 		public ContactPoint[] contacts { get; internal set; }
 		public Collider collider { get; internal set; }
-
-		public GameObject gameObject
-		{
-			get { return collider != null ? collider.gameObject : null; }
-		}
 	}
 
 	internal static class Physics

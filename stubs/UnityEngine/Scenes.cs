@@ -76,8 +76,6 @@ namespace UnityEngine
 			get { return Engine.FrameCount > frame_; }
 		}
 
-		public string error { get; private set; }
-
 		public byte[] bytes
 		{
 			get
@@ -94,9 +92,8 @@ namespace UnityEngine
 					{
 						bytes_ = File.ReadAllBytes(path);
 					}
-					catch (IOException e)
+					catch (IOException)
 					{
-						error = e.Message;
 						bytes_ = new byte[0];
 					}
 				}
@@ -125,16 +122,6 @@ namespace UnityEngine.SceneManagement
 		public string name
 		{
 			get { return data_ != null ? data_.name : null; }
-		}
-
-		public int buildIndex
-		{
-			get { return data_ != null ? data_.index : -1; }
-		}
-
-		public bool IsValid()
-		{
-			return data_ != null;
 		}
 	}
 

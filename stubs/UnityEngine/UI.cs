@@ -63,11 +63,6 @@ namespace UnityEngine.Events
 			listeners_.Add(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			listeners_.Remove(call);
-		}
-
 		/// <summary>What the scene editor stores: a public method of a component, by name, with an optional
 		/// object argument. Not a runtime Unity call.</summary>
 		public void AddPersistentListener(Object target, string methodName, Object argument = null)

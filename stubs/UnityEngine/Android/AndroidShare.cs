@@ -6,12 +6,8 @@ namespace UnityEngine.Android
 	/// <summary>What a host or test sets and reads.</summary>
 	public static class AndroidShare
 	{
-		/// <summary>What getExternalStorageState answers; mounted unless set otherwise.</summary>
-		public static string ExternalStorageState = AndroidEnvironment.MEDIA_MOUNTED;
-
-		/// <summary>The last intent an activity was started with, and how many were.</summary>
+		/// <summary>The last intent an activity was started with.</summary>
 		public static Intent LastIntent { get; internal set; }
-		public static int StartedCount { get; internal set; }
 
 		/// <summary>The external storage: a folder under persistentDataPath.</summary>
 		public static string ExternalStorageDirectory
@@ -21,9 +17,7 @@ namespace UnityEngine.Android
 
 		public static void Reset()
 		{
-			ExternalStorageState = AndroidEnvironment.MEDIA_MOUNTED;
 			LastIntent = null;
-			StartedCount = 0;
 		}
 	}
 
@@ -32,9 +26,10 @@ namespace UnityEngine.Android
 	{
 		public const string MEDIA_MOUNTED = "mounted";
 
+		/// <summary>The phone's storage is mounted.</summary>
 		public static string GetExternalStorageState()
 		{
-			return AndroidShare.ExternalStorageState;
+			return MEDIA_MOUNTED;
 		}
 
 		public static JavaFile GetExternalStorageDirectory()
@@ -71,7 +66,6 @@ namespace UnityEngine.Android
 		public void StartActivity(Intent intent)
 		{
 			AndroidShare.LastIntent = intent;
-			++AndroidShare.StartedCount;
 			Debug.LogFormat("Android: start activity {0} {1}, text \"{2}\", stream {3}", intent.Action, intent.Type, intent.Text, intent.Stream);
 		}
 	}
@@ -87,7 +81,6 @@ namespace UnityEngine.Android
 
 		public string Action { get; private set; }
 		public string Type { get; private set; }
-		public IReadOnlyDictionary<string, object> Extras { get { return extras_; } }
 		public string Text { get { return GetExtra(EXTRA_TEXT) as string; } }
 		public AndroidUri Stream { get { return GetExtra(EXTRA_STREAM) as AndroidUri; } }
 

@@ -36,16 +36,14 @@ namespace UnityEngine.Android
 			played_.Clear();
 		}
 
+		/// <summary>The stream count bounds nothing here: no sound is mixed.</summary>
 		public SePool(int maxStreams)
 		{
-			MaxStreams = maxStreams;
 			Volume = 1.0f;
 			created_.Add(this);
 		}
 
-		public int MaxStreams { get; private set; }
 		public float Volume { get; private set; }
-		public bool ApplicationPaused { get; private set; }
 		public bool Disposed { get; private set; }
 
 		/// <summary>The loaded ids and their state.</summary>
@@ -135,7 +133,6 @@ namespace UnityEngine.Android
 		/// <summary>Pausing the application pauses what plays; resuming it resumes those.</summary>
 		public void OnApplicationPause(bool pause)
 		{
-			ApplicationPaused = pause;
 			foreach (var sound in sounds_.Values)
 			{
 				if (pause && sound.Playing && !sound.Paused)
