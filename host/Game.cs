@@ -79,10 +79,9 @@ namespace Host
 			get
 			{
 				SceneController controller = null;
-				foreach (var go in Engine.SceneObjects())
+				foreach (SceneController c in new SceneController[] { MenuController.GetInstance(), RaceController.Instance })
 				{
-					var c = go.GetComponent<SceneController>();
-					if (c != null && go.activeInHierarchy && SceneIndex.GetName(c.SceneIndex) == Engine.ActiveSceneName)
+					if (c != null && SceneIndex.GetName(c.SceneIndex) == Engine.ActiveSceneName)
 					{
 						controller = c;
 					}

@@ -30,14 +30,9 @@ namespace Game.Tests
 		/// shapes the stage data into the test's world; returns once play has begun.</summary>
 		private void StartRace(string stage, Action<StageDataObject> world = null)
 		{
-			Boot();
-			ApplicationManager.Instance.AppData.FinishTutorial();
-			ApplicationManager.Instance.AppData.AddExperiencePoint(3000);
-			Tap("Start");
-			Assert.True(Host.Game.Tap(stage));
-			WaitUntil(() => State == "Opening", 5f);
+			StartRace(save => save.AddExperiencePoint(3000), stage);
 			world?.Invoke(Stage.StageDataObject);
-			WaitUntil(() => State == "Ingame", 10f);
+			WaitFor("Ingame", 10f);
 		}
 
 		/// <summary>Runs frames until the condition holds.</summary>

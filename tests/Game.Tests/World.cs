@@ -32,14 +32,15 @@ namespace Game.Tests
 			Host.Game.Wait(1f);
 		}
 
-		/// <summary>Boots, lets the save be prepared, and starts Little Red's stage from stage select.</summary>
-		protected void StartRace(Action<ApplicationData> save = null)
+		/// <summary>Boots, lets the save be prepared, and starts the stage (Little Red's unless named)
+		/// from stage select.</summary>
+		protected void StartRace(Action<ApplicationData> save = null, string stage = "LittleRed")
 		{
 			Boot();
 			ApplicationManager.Instance.AppData.FinishTutorial();
 			save?.Invoke(ApplicationManager.Instance.AppData);
 			Tap("Start");
-			Assert.True(Host.Game.Tap("LittleRed"));
+			Assert.True(Host.Game.Tap(stage));
 			WaitFor("Opening");
 			while (!Host.Game.InputEnabled)
 			{
