@@ -247,12 +247,16 @@ namespace DRATERIA
       {
         base.ContentFinish();
 
-        masterControlller_.OnGimmickPoisonScreenStart = null;
-        masterControlller_.OnGimmickPoisonScreenClear = null;
-        masterControlller_.OnGimmickSplashStart = null;
-        masterControlller_.OnGimmickSplashClear = null;
-        masterControlller_.OnGimmickWindStart = null;
-        masterControlller_.OnGimmickWindClear = null;
+        if (masterControlller_ != null)
+        {
+          masterControlller_.OnGimmickPoisonScreenStart = null;
+          masterControlller_.OnGimmickPoisonScreenClear = null;
+          masterControlller_.OnGimmickSplashStart = null;
+          masterControlller_.OnGimmickSplashClear = null;
+          masterControlller_.OnGimmickWindStart = null;
+          masterControlller_.OnGimmickWindClear = null;
+          masterControlller_.OnGimmickWindProcessing = null;
+        }
       }
 
       /// <summary>

@@ -102,36 +102,38 @@ namespace DRATERIA
                 return data;
             }
 
-            using ( FileStream fileStream = new FileStream( path, FileMode.Open, FileAccess.Read ) ) {
-                using ( BinaryReader reader = new BinaryReader( fileStream ) ) {
-                    // データ容量読み込み
-                    int readSize    = reader.ReadInt32();
-                    // 暗号データの読み込み
-                    byte[] readBytes   = reader.ReadBytes( readSize );
+            try {
+                using ( FileStream fileStream = new FileStream( path, FileMode.Open, FileAccess.Read ) ) {
+                    using ( BinaryReader reader = new BinaryReader( fileStream ) ) {
+                        // データ容量読み込み
+                        int readSize    = reader.ReadInt32();
+                        // 暗号データの読み込み
+                        byte[] readBytes   = reader.ReadBytes( readSize );
 
-                    // 暗号化の設定
-                    using ( var crypto = new RijndaelManaged() ) {
-                        crypto.Padding      = PaddingMode.PKCS7;
-                        crypto.Mode         = CipherMode.CBC;
-                        crypto.KeySize      = 256;
-                        crypto.BlockSize    = 128;
-                        byte[] keyBytes     = System.Text.Encoding.UTF8.GetBytes( key );
-                        byte[] passBytes    = System.Text.Encoding.UTF8.GetBytes( password );
+                        // 暗号化の設定
+                        using ( var crypto = new RijndaelManaged() ) {
+                            crypto.Padding      = PaddingMode.PKCS7;
+                            crypto.Mode         = CipherMode.CBC;
+                            crypto.KeySize      = 256;
+                            crypto.BlockSize    = 128;
+                            byte[] keyBytes     = System.Text.Encoding.UTF8.GetBytes( key );
+                            byte[] passBytes    = System.Text.Encoding.UTF8.GetBytes( password );
 
-                        // 復号化
-                        using ( ICryptoTransform decryptor = crypto.CreateDecryptor( keyBytes, passBytes ) ) {
-                            using ( MemoryStream stream = new MemoryStream( readBytes ) ) {
-                                using ( CryptoStream cryptoStream = new CryptoStream( stream, decryptor, CryptoStreamMode.Read ) ) {
-                                    byte[] decryptBytes = new byte[readBytes.Length];
-                                    cryptoStream.ReadAtLeast( decryptBytes, decryptBytes.Length, false );
+                            // 復号化
+                            using ( ICryptoTransform decryptor = crypto.CreateDecryptor( keyBytes, passBytes ) ) {
+                                using ( MemoryStream stream = new MemoryStream( readBytes ) ) {
+                                    using ( CryptoStream cryptoStream = new CryptoStream( stream, decryptor, CryptoStreamMode.Read ) ) {
+                                        byte[] decryptBytes = new byte[readBytes.Length];
+                                        cryptoStream.ReadAtLeast( decryptBytes, decryptBytes.Length, false );
 
-                                    // バイナリから逆シリアライズ
-                                    using ( MemoryStream decryptStream = new MemoryStream( decryptBytes ) ) {
-                                        BinaryFormatter formatter = new BinaryFormatter();
-                                        try {
-                                            data = formatter.Deserialize( decryptStream );
-                                        } catch ( SerializationException ) {
-                                            data = null;
+                                        // バイナリから逆シリアライズ
+                                        using ( MemoryStream decryptStream = new MemoryStream( decryptBytes ) ) {
+                                            BinaryFormatter formatter = new BinaryFormatter();
+                                            try {
+                                                data = formatter.Deserialize( decryptStream );
+                                            } catch ( SerializationException ) {
+                                                data = null;
+                                            }
                                         }
                                     }
                                 }
@@ -139,6 +141,8 @@ namespace DRATERIA
                         }
                     }
                 }
+            } catch ( Exception e ) when ( e is IOException || e is CryptographicException || e is ArgumentOutOfRangeException ) {
+                data = null;
             }
 
             return data;

@@ -99,7 +99,7 @@ namespace DRATERIA
         /// </summary>
         public static void ResumeLateUpdate( PauseAttribute attribute )
         {
-            if ( SingletonMonoBehaviour<TimeManager>.Instance && 0 < SingletonMonoBehaviour<TimeManager>.Instance.pauseTargets_.Count ) {
+            if ( SingletonMonoBehaviour<TimeManager>.Instance ) {
                 // ポーズ
                 for ( int ii = 0; ii < SingletonMonoBehaviour<TimeManager>.Instance.pauseTargets_.Count; ++ii ) {
                     SingletonMonoBehaviour<TimeManager>.Instance.pauseTargets_[ii].Resume( attribute );

@@ -58,5 +58,32 @@ namespace Game.Tests
 			Assert.Equal(0, AppData.CoinNum);
 			Assert.True(AppData.CheckFormat(MasterTableObject.Instance));
 		}
+
+		[Theory]
+		[InlineData(2)]
+		[InlineData(-1)]
+		public void ADamagedSaveGivesFreshData(int length)
+		{
+			Boot();
+			AppData.AddCoin(123);
+			AppData.Save();
+			string path = System.IO.Path.Combine(Data, "save0.dat");
+			byte[] bytes = System.IO.File.ReadAllBytes(path);
+			if (length < 0)
+			{
+				// The length header one short: the cipher text ends inside a block.
+				System.BitConverter.GetBytes(bytes.Length - 5).CopyTo(bytes, 0);
+			}
+			else
+			{
+				System.Array.Resize(ref bytes, length);
+			}
+			System.IO.File.WriteAllBytes(path, bytes);
+
+			Boot();
+
+			Assert.Empty(Engine.Errors);
+			Assert.Equal(0, AppData.CoinNum);
+		}
 	}
 }
