@@ -71,10 +71,12 @@ namespace MIRAVIK
 			source_.Play();
 
 			// With no fade the volume is reset to full, because an earlier fade-out may have left
-			// it at zero.
+			// it at zero, and a fade-out still running is ended so it cannot stop the new sound.
 			if (fadeSec_ == 0.0f)
 			{
 				source_.volume = 1.0f;
+				fadeType_ = FadeType.None;
+				enabled = false;
 			}
 			else
 			{

@@ -35,5 +35,20 @@ namespace Game.Tests
 			Assert.True(Sound(AudioIndex.Se.Roulette).Looping);
 			Assert.False(Sound(AudioIndex.Se.Decision).Looping);
 		}
+
+		[Fact]
+		public void MusicPlayedAgainWithNoFadeWhileItFadesOutKeepsPlayingAtFullVolume()
+		{
+			Boot();
+			var player = AudioManager.Instance.GetComponentsInChildren<BgmPlayer>()[(int)AudioIndex.Bgm.Menu];
+			AudioManager.StopBgm(AudioIndex.Bgm.Menu, 1f);
+			Host.Game.Wait(0.3f);
+
+			player.SetFadeSec(0f);
+			player.Play();
+			Host.Game.Wait(1f);
+
+			Assert.Contains(AudioManager.Instance.GetComponentsInChildren<AudioSource>(), s => s.isPlaying && s.clip.name == "bgm_menu" && s.volume == 1f);
+		}
 	}
 }
