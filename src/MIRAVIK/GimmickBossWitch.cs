@@ -118,12 +118,12 @@ namespace MIRAVIK
 		}
 
 		/// <summary>
-		/// A hit during Dead or Escape still sets a Request state, so the death or escape animation
-		/// starts over.
+		/// A hit during Dead still sets RequestDead, so the death animation starts over; a hit
+		/// during the escape is ignored, so the escape ends in failure.
 		/// </summary>
 		public void OnTriggerEnter(Collider other)
 		{
-			if(MasterController.IsGimmickBulletCollider(other))
+			if(MasterController.IsGimmickBulletCollider(other) && state_ != BossState.RequestEscape && state_ != BossState.Escape)
 			{
 				// IsDead lowers hit points, so every bullet hit counts once here.
 				if(IsDead())

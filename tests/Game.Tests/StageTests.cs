@@ -371,6 +371,29 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AShotThatReachesTheWitchAsSheEscapesLetsHerGo()
+		{
+			// One attack, then at once the escape; the ball's shot back, with 20 m to fly, reaches her during
+			// it, and one hit would beat her.
+			StartRace("HanselAndGretel", data =>
+			{
+				Quiet(data);
+				Make.Set(data, "bossDataArray_", new[]
+				{
+					new StageDataObject.BossData_ { Mileage = 0, Bonus = Stages.BossBonus, AttackCount = 1, Attack = new[] { Gimmicks.BossAttack(StageType.HanselAndGretel) } },
+				});
+				Make.Set(data.GimmickBossPrefab.GetComponent<GimmickBossWitch>(), "hitPoint_", 1, "length_", 20f, "attackMileageInterval_", 10.0);
+			});
+			var bosses = RaceController.Instance.BossManager;
+			WaitUntil(() => bosses.IsBoss, 10f);
+			WaitUntil(() => !bosses.IsBoss, 10f);
+
+			Assert.Contains((int)AudioIndex.Se.JingleBossGameOver, UnityEngine.Android.SePool.Played);
+			Assert.Equal(0, Status.BossFinishNum);
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void TheBossEndsOnceThoughItsEndIsCalledEveryFrame()
 		{
 			// The Red Queen with no attacks finishes at her first attack's mark.
