@@ -346,7 +346,8 @@ namespace MIRAVIK
             int currentScore = Singleton<RaceData>.Instance.Status.Score;
 
             //目標マイレージに到達したらトーストが表示されます。
-            if(currentMileage >= targetMileage_)
+            // Without a ToastTable there is no target, as in InitTargetMileage.
+            if(table && currentMileage >= targetMileage_)
             {
                 ToastManager.Instance.RequestToast((int)ToastManager.ToastId.RaceTarget, targetMileage_, null);
 

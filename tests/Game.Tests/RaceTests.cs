@@ -308,6 +308,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStageWithoutAToastTableRunsWithoutTargetToasts()
+		{
+			StartRace(save =>
+			{
+				var setting = (RaceSettingTable)Resources.LoadAsync(Path.CreateTablePath(MasterTableObject.Instance.Race.GetSettingName(StageType.LittleRed))).asset;
+				setting.toastTable_ = null;
+			});
+			WaitFor("Ingame");
+			Host.Game.Wait(4f);
+
+			Assert.True(Status.Mileage > 100);
+			Assert.Null(Host.Game.Find("ToastRaceTarget(Clone)"));
+			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
 		public void TheResultKeepsTheHighScoresWhenTheNewScoreIsLower()
 		{
 			StartRace(save =>
