@@ -109,10 +109,11 @@ namespace MIRAVIK
             UpdateRun();
 
             // A boost that ends falls back to Run, and the next UpdateSpeed picks the base speed
-            // again from the table.
+            // again from the table, looking at every entry from mileage 0.
             leftBoostSec_ -= TimeManager.DeltaTime;
             if( leftBoostSec_ <= 0.0f )
             {
+                previousMileage_ = 0.0;
                 state_.SetState(BBAState.Run);
             }
         }
@@ -267,7 +268,8 @@ namespace MIRAVIK
                 return;
             }
 
-            if( CheckBoost(currentMileage) == false )
+            // A running boost keeps its speed until it ends.
+            if( CheckBoost(currentMileage) == false && leftBoostSec_ <= 0.0f )
             {
                 // Past the last base entry, its speed is used at all times. Before that, only
                 // entries crossed since the last frame are used, and the last one crossed wins. If

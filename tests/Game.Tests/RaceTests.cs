@@ -35,6 +35,17 @@ namespace Game.Tests
 			return Host.Game.Find(name).GetComponent<Text>().text;
 		}
 
+		/// <summary>The stage's race setting, as the race loads it.</summary>
+		private static RaceSettingTable Setting(StageType stage)
+		{
+			return (RaceSettingTable)Resources.LoadAsync(Path.CreateTablePath(MasterTableObject.Instance.Race.GetSettingName(stage))).asset;
+		}
+
+		private static float PursuerSpeed
+		{
+			get { return (float)Host.Make.Get(RaceController.Instance.BBAController, "speed_"); }
+		}
+
 		[Fact]
 		public void TheChosenStageStartsWithTheTutorialThenTheOpeningFinishAndTheCountdownStartPlay()
 		{
@@ -310,17 +321,44 @@ namespace Game.Tests
 		[Fact]
 		public void AStageWithoutAToastTableRunsWithoutTargetToasts()
 		{
-			StartRace(save =>
-			{
-				var setting = (RaceSettingTable)Resources.LoadAsync(Path.CreateTablePath(MasterTableObject.Instance.Race.GetSettingName(StageType.LittleRed))).asset;
-				setting.toastTable_ = null;
-			});
+			StartRace(save => Setting(StageType.LittleRed).toastTable_ = null);
 			WaitFor("Ingame");
 			Host.Game.Wait(4f);
 
 			Assert.True(Status.Mileage > 100);
 			Assert.Null(Host.Game.Find("ToastRaceTarget(Clone)"));
 			Assert.Empty(Engine.Errors);
+		}
+
+		[Theory]
+		[InlineData(StageType.LittleRed, Host.Stages.PursuerSpeed)]
+		[InlineData(StageType.Alice, Host.Stages.StoryPursuerSpeed)]
+		public void APursuerBoostHoldsItsSpeedForItsTimeThenTheBaseSpeedComesBack(StageType stage, float baseSpeed)
+		{
+			// A boost of 1.5 s at 30 m; the second entry is never reached.
+			StartRace(save =>
+			{
+				save.AddExperiencePoint(3000);
+				Setting(stage).BBATable.boostDatas_ = new[]
+				{
+					new BBATable.BoostData { boost_ = Host.Make.Asset<BBASpeedBoostTable>("boost", "datas_", new[]
+					{
+						new BBASpeedBoostTable.Data { Mileage = 30, TimeSec = 1.5f, Speed = 70f },
+						new BBASpeedBoostTable.Data { Mileage = 100000, TimeSec = 1f },
+					}) },
+				};
+			}, stage.ToString());
+			WaitFor("Ingame");
+			Assert.Equal(baseSpeed, PursuerSpeed);
+			while (Status.Mileage <= 30)
+			{
+				Host.Game.Frame();
+			}
+
+			Host.Game.Wait(1f);
+			Assert.Equal(70f, PursuerSpeed);
+			Host.Game.Wait(1f);
+			Assert.Equal(baseSpeed, PursuerSpeed);
 		}
 
 		[Fact]
