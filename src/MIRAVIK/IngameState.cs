@@ -276,6 +276,10 @@ namespace MIRAVIK
                 if (isAlert_)
                 {
                     isAlert_ = false;
+
+                    // The alert's dark overlay and fast music end with it.
+                    ingameController_.AlertCanvas = 0.0f;
+                    AudioManager.Instance.SetBGMPitch(1.0f);
                 }
             }
 

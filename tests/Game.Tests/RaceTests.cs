@@ -362,6 +362,28 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WhenTheBallPullsAwayTheAlertsDarkScreenAndFastMusicEnd()
+		{
+			StartRace();
+			WaitFor("Ingame");
+			var alert = Host.Game.Find("Alert").GetComponent<CanvasGroup>();
+			while (Status.BBADistance >= Status.StrongAlertDistance)
+			{
+				Host.Game.Frame();
+			}
+			Host.Game.Frame();
+			Assert.Equal(1f, alert.alpha);
+
+			Assert.True(Host.Game.Tap("Dash"));
+			Host.Game.Wait(2f);
+
+			Assert.False(Status.IsAlert());
+			Assert.Equal(0f, alert.alpha);
+			AudioManager.Instance.Mixer.GetFloat("BGMPitch", out var pitch);
+			Assert.Equal(1f, pitch);
+		}
+
+		[Fact]
 		public void TheResultKeepsTheHighScoresWhenTheNewScoreIsLower()
 		{
 			StartRace(save =>
