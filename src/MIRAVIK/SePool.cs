@@ -115,8 +115,10 @@ namespace MIRAVIK
             if (nativePool_ != null) {
                 nativePool_.Call("Dispose");
                 nativePool_.Dispose();
-                // Cleared so later calls become no-ops and Initialize can build a fresh pool.
+                // Cleared so later calls become no-ops and Initialize can build a fresh pool, into
+                // which Load loads its effects again.
                 nativePool_ = null;
+                clipMap_.Clear();
             }
         }
 

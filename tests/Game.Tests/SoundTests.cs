@@ -37,6 +37,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void APoolDisposedAndInitializedAgainLoadsAndPlaysItsEffectsAgain()
+		{
+			Boot();
+			var pool = new SePool();
+			pool.Initialize();
+			pool.Load(AudioIndex.Se.Coin);
+			pool.Dispose();
+
+			pool.Initialize();
+			pool.Load(AudioIndex.Se.Coin);
+			pool.Play(null, pool.GetClip(AudioIndex.Se.Coin));
+
+			Assert.Equal(1, Plugin.Created.Last().Sounds[(int)AudioIndex.Se.Coin].PlayCount);
+		}
+
+		[Fact]
 		public void MusicPlayedAgainWithNoFadeWhileItFadesOutKeepsPlayingAtFullVolume()
 		{
 			Boot();
