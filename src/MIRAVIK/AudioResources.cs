@@ -97,10 +97,8 @@ namespace MIRAVIK
 					for (int i = 0; i < bgmDatas_.Length; ++i)
 					{
 						var data = bgmDatas_[i];
-						if (data.Clip.loadState != AudioDataLoadState.Loaded)
+						while (data.Clip.loadState != AudioDataLoadState.Loaded)
 						{
-							// This waits only one frame per unloaded BGM clip rather than looping
-							// until it loads, so Setup can run before every BGM clip is ready.
 							yield return 0;
 						}
 					}
