@@ -182,8 +182,8 @@ namespace MIRAVIK
 
 		public void Dispose()
 		{
-			// Only a resource that finished Setup is removed from the manager and has its pools
-			// disposed.
+			// Only a resource that finished Setup is removed from the manager; its pools are
+			// disposed also when Start was stopped while it waited for them to load.
 			if (loaded_)
 			{
 				if (AudioManager.ExistInstance())
@@ -195,12 +195,12 @@ namespace MIRAVIK
 					}
 				}
 
-				for (int i = 0; i < seDatas_.Length; ++i)
-				{
-					GetSePool(i).Dispose();
-				}
-
 				loaded_ = false;
+			}
+
+			for (int i = 0; i < seDatas_.Length; ++i)
+			{
+				GetSePool(i).Dispose();
 			}
 		}
 
