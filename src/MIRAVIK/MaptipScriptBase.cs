@@ -177,8 +177,11 @@ namespace MIRAVIK
 					return true;
 				}
 			}
+			// Step goals come only once the last listed goal is passed.
+			var goalArray = stageData.GoalMilageArray;
 			var goalheremileage = stageManager.LastGoalMilage + stageData.GoalMilageStep;
-			if (stageManager.LastGoalMilage < goalheremileage && raceStatus.Mileage > goalheremileage) {
+			if ((goalArray.Length == 0 || goalArray [goalArray.Length - 1] <= stageManager.LastGoalMilage)
+				&& stageManager.LastGoalMilage < goalheremileage && raceStatus.Mileage > goalheremileage) {
 				stageManager.LastGoalMilage = goalheremileage;
 				return true;
 			}
