@@ -36,9 +36,12 @@ namespace MIRAVIK
                 using (var www = new WWW(sourcePath))
                 {
                     yield return www;
-                    // A failed load may write empty or partial data, and that file is then skipped
-                    // on the next run.
-                    File.WriteAllBytes(destinationPath, www.bytes);
+                    // A failed load gives no data; nothing is written then, so the next run tries
+                    // again.
+                    if (www.bytes.Length > 0)
+                    {
+                        File.WriteAllBytes(destinationPath, www.bytes);
+                    }
                 }
             }
 
