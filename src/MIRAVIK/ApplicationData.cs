@@ -321,7 +321,7 @@ namespace MIRAVIK
 		/// <param name="meatNum">The number of Meat.</param>
 		public void AddMeatNum(int meatNum)
 		{
-			totalMeatNum_ += meatNum;
+			TotalMeatNum += meatNum;
 		}
 
 		[SerializeField]
@@ -342,7 +342,7 @@ namespace MIRAVIK
 		/// <param name="acornNum">Number of acorn.</param>
 		public void AddAcornNum(int acornNum)
 		{
-			totalAcornNum_ += acornNum;
+			TotalAcornNum += acornNum;
 		}
 
 
