@@ -270,9 +270,9 @@ namespace MIRAVIK
 				}
 				else
 				{
-					// Resets the pool volumes to full before restoring the saved mixer dB, since
+					// Gives the pools back the rate of the saved mixer dB before restoring it, since
 					// muting set them to zero.
-					SetSEVolume(1.0f);
+					SetSEVolume((float)System.Math.Pow(10.0, defaultSEVolumeDB_ / 20.0));
 
 					// 元の値に戻す
 					mixer_.SetFloat(EXPOSEDPARAM_SEVOLUME, defaultSEVolumeDB_);
