@@ -58,8 +58,9 @@ namespace MIRAVIK
 		}
 		public void OnTriggerEnter(Collider other)
 		{
-			// Hits on the attack point itself or any of its children count.
-			if(other.gameObject == attackPoint_.gameObject || other.gameObject.transform.IsChildOf(attackPoint_.transform))
+			// Hits on the attack point itself or any of its children count; with no attack point
+			// (none on the target, or the target destroyed) nothing counts.
+			if(attackPoint_ != null && (other.gameObject == attackPoint_.gameObject || other.gameObject.transform.IsChildOf(attackPoint_.transform)))
 			{
 				isDestroy_ = true;
 				AudioManager.PlaySe(AudioIndex.Se.Hit, 0f, false);
