@@ -350,7 +350,7 @@ namespace Game.Tests
 			}, stage.ToString());
 			WaitFor("Ingame");
 			Assert.Equal(baseSpeed, PursuerSpeed);
-			while (Status.Mileage <= 30)
+			for (int i = 0; i < 100 && Status.Mileage <= 30; i++)
 			{
 				Host.Game.Frame();
 			}
@@ -367,7 +367,7 @@ namespace Game.Tests
 			StartRace();
 			WaitFor("Ingame");
 			var alert = Host.Game.Find("Alert").GetComponent<CanvasGroup>();
-			while (Status.BBADistance >= Status.StrongAlertDistance)
+			for (int i = 0; i < 300 && Status.BBADistance >= Status.StrongAlertDistance; i++)
 			{
 				Host.Game.Frame();
 			}
