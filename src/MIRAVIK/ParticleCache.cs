@@ -167,9 +167,8 @@ namespace MIRAVIK
         {
             foreach (var item in particleList_)
             {
-                // A destroyed copy still in the list would throw here, since there is no null
-                // check as in the other loops.
-                if (item.name == key)
+                // A copy destroyed elsewhere may still be in the list until Update drops it.
+                if (item != null && item.name == key)
                 {
                     item.Stop();
                 }
