@@ -201,11 +201,11 @@ namespace MIRAVIK
                 {
                     particle.Stop();
                     particle.Clear();
+                    GameObject.Destroy(particle.gameObject);
                 }
             }
 
-            // Copies are only dropped from the list, not destroyed, so their GameObjects stay in
-            // the scene.
+            // The copies are destroyed above, as Update would do once they stop.
             particleList_.Clear();
         }
 
