@@ -167,9 +167,8 @@ namespace MIRAVIK
         {
             foreach (var item in particleList_)
             {
-                // A destroyed copy still in the list would throw here, since there is no null
-                // check as in the other loops.
-                if (item.name == key)
+                // A copy destroyed elsewhere may still be in the list until Update drops it.
+                if (item != null && item.name == key)
                 {
                     item.Stop();
                 }
@@ -202,11 +201,11 @@ namespace MIRAVIK
                 {
                     particle.Stop();
                     particle.Clear();
+                    GameObject.Destroy(particle.gameObject);
                 }
             }
 
-            // Copies are only dropped from the list, not destroyed, so their GameObjects stay in
-            // the scene.
+            // The copies are destroyed above, as Update would do once they stop.
             particleList_.Clear();
         }
 
