@@ -154,7 +154,9 @@ namespace MIRAVIK
                 int value_max = CalculateMaxValue();
                 int new_value = Mathf.Clamp(value, 0, value_max);
 
-                if (value_ != new_value)
+                // A first write of zero still draws, as Initialize leaves value_ at zero with
+                // nothing shown.
+                if (value_ != new_value || digitNumber_[0] < 0)
                 {
                     value_ = new_value;
                     isValueChange_ = true;

@@ -34,6 +34,30 @@ namespace Game.Tests
 			return Host.Game.Find(name).GetComponent<Text>().text;
 		}
 
+		private static BitmapDigit Coins
+		{
+			get { return Host.Game.Find("Coins").GetComponent<BitmapDigit>(); }
+		}
+
+		/// <summary>The glyphs a number display shows, highest first, with its commas ("1,234").</summary>
+		private static string Drawn(BitmapDigit digits)
+		{
+			var places = (GameObject[])Host.Make.Get(digits, "generatePoints_");
+			var commas = (GameObject[])Host.Make.Get(digits, "commaGeneratePoints_");
+			var drawn = "";
+			for (int i = 0; i < places.Length; i++)
+			{
+				drawn = Glyph(places[i]) + (i > 0 && i % 3 == 0 ? Glyph(commas[i / 3 - 1]) : "") + drawn;
+			}
+			return drawn;
+		}
+
+		private static string Glyph(GameObject place)
+		{
+			var image = place.GetComponentInChildren<Image>();
+			return image != null && image.enabled ? image.sprite.name.Replace("number_", "").Replace("comma", ",") : "";
+		}
+
 		private static string GachaSprite
 		{
 			get { return Host.Game.Find("Gacha").GetComponent<Image>().sprite.name; }
@@ -85,6 +109,14 @@ namespace Game.Tests
 			Assert.False(Master.GetComponentInChildren<SkinnedMeshRenderer>().enabled);
 			Assert.Equal(new Vector3(0f, 1f, -6f), Master.localPosition);
 			Assert.Empty(Engine.Errors);
+		}
+
+		[Fact]
+		public void NoCoinsAreDrawnAsZero()
+		{
+			BallSelectWith(0, 0);
+
+			Assert.Equal("0", Drawn(Coins));
 		}
 
 		[Fact]
