@@ -859,8 +859,8 @@ namespace MIRAVIK
         }
 
         /// <summary>
-        /// Redraws the stored digits without changing value_, which is useful after the pooled
-        /// objects were released by hiding.
+        /// Redraws the stored digits and their commas without changing value_, which is useful
+        /// after the pooled objects were released by hiding.
         /// </summary>
         public void ArrivalAgainValue()
         {
@@ -878,6 +878,12 @@ namespace MIRAVIK
 
                 CheckGeneratePointChild(generatePoints_[i].transform);
                 ArrivalNumber(digitNumber_[i], generatePoints_[i].transform);
+
+                if (i > 0 && i % 3 == 0)
+                {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
+                    ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
+                }
             }
         }
 

@@ -120,6 +120,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void HiddenAndDrawnAgainTheCoinsKeepTheirComma()
+		{
+			BallSelectWith(1234, 0);
+			Assert.Equal("1,234", Drawn(Coins));
+
+			Coins.SetVisible(false);
+			Coins.ArrivalAgainValue();
+
+			Assert.Equal("1,234", Drawn(Coins));
+		}
+
+		[Fact]
 		public void ASwipeOrATapOnASkinSettlesOnABallAndLoadsItsModel()
 		{
 			BallSelectWith(0, 0, 2, 3);
