@@ -919,11 +919,13 @@ namespace MIRAVIK
         }
 
         /// <summary>
-        /// Clears the stored digits first, so ArrivalAgainValue will not bring the old number back.
+        /// Clears the stored digits first, so ArrivalAgainValue will not bring the old number back,
+        /// and lays the places out for the one digit left.
         /// </summary>
         public void Hide()
         {
             value_ = 0;
+            AlignmentReset();
             ArrivalValue();
             SetVisible(false);
         }

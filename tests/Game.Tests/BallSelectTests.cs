@@ -132,6 +132,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AfterAHideOneDigitIsPlacedForOneDigit()
+		{
+			BallSelectWith(0, 0);
+			// Glyphs 40 wide, one glyph apart, as a scene lays them out (the host's are blank).
+			Host.Make.Set(Coins, "spacing_", 1f);
+			((GameObject)Host.Make.Get(Coins, "number_")).GetComponent<RectTransform>().sizeDelta = new Vector2(40f, 60f);
+			var ones = ((GameObject[])Host.Make.Get(Coins, "generatePoints_"))[0].transform;
+			AppData.AddCoin(123);
+			Host.Game.Frame();
+			Assert.Equal(80f, ones.localPosition.x);
+
+			Coins.Hide();
+			AppData.ConsumeCoin(118);
+			Host.Game.Frame();
+
+			Assert.Equal("5", Drawn(Coins));
+			Assert.Equal(0f, ones.localPosition.x);
+		}
+
+		[Fact]
 		public void ASwipeOrATapOnASkinSettlesOnABallAndLoadsItsModel()
 		{
 			BallSelectWith(0, 0, 2, 3);
