@@ -838,15 +838,17 @@ namespace MIRAVIK
                 ArrivalNumber(9, generatePoints_[i].transform);
                 digitNumber_[i] = 9;
 
-                if (i > 0 && i % 3 == 0 && commaGeneratePoints_[i / 3 - 1].transform.childCount <= 0)
+                // Commas already shown are drawn again too, so they take the max colour.
+                if (i > 0 && i % 3 == 0)
                 {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
                     ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
                 }
             }
         }
 
         /// <summary>
-        /// Recolours every slot, because all of them were drawn in the max colour.
+        /// Recolours every slot and comma, because all of them were drawn in the max colour.
         /// </summary>
         private void ResetMaxValue()
         {
@@ -855,6 +857,12 @@ namespace MIRAVIK
                 CheckGeneratePointChild(generatePoints_[i].transform);
                 ArrivalNumber(9, generatePoints_[i].transform);
                 digitNumber_[i] = 9;
+
+                if (i > 0 && i % 3 == 0)
+                {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
+                    ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
+                }
             }
         }
 
