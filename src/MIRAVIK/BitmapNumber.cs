@@ -22,14 +22,15 @@ namespace MIRAVIK
         private Image image_;
 
         /// <summary>
-        /// Starts hidden; the image shows only after Enable.
+        /// Starts hidden; the image shows only after Enable. The pool can call Enable before Start,
+        /// in the frame it is made, so a number already in use is left shown.
         /// </summary>
         protected virtual void Start()
         {
             image_ = GetComponent<Image>();
             if (image_)
             {
-                image_.enabled = false;
+                image_.enabled = numberState_ == SubState.Used;
             }
         }
 
