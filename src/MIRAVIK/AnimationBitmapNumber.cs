@@ -21,7 +21,11 @@ namespace MIRAVIK
         protected override void Start()
         {
             animator_ = GetComponent<Animator>();
-            NumberState = SubState.Unused;
+            // Enable or Disable can run before Start; the state they left is kept.
+            if (reqAnim == AnimType.None)
+            {
+                NumberState = SubState.Unused;
+            }
             // Registers only if the shared list already exists. The aggregator creates that list.
             if (UpdateAggregator.GenericUpdateList<AnimationBitmapNumber>.ExistInstance())
             {
