@@ -121,8 +121,12 @@ namespace MIRAVIK
 		/// </summary>
 		protected override void OnDestroyController()
 		{
-			// Clears the static reference so the next load of the menu can register again.
-			instance_ = null;
+			// Clears the static reference so the next load of the menu can register again; a
+			// duplicate that removed itself leaves the first controller's reference alone.
+			if (instance_ == this)
+			{
+				instance_ = null;
+			}
 		}
 
 		//--------------------------------------------------------------.

@@ -45,6 +45,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASecondMenuControllerRemovesItselfAndTheFirstStaysTheInstance()
+		{
+			Boot();
+			var menu = MenuController.GetInstance();
+
+			new GameObject("Menu2").AddComponent<MenuController>();
+			Host.Game.Frame();
+
+			Assert.Same(menu, MenuController.GetInstance());
+		}
+
+		[Fact]
 		public void TheBackKeyOpensTheQuitDialogWhoseButtonsReturnOrQuit()
 		{
 			Boot();
