@@ -184,6 +184,12 @@ namespace MIRAVIK
 
         protected override void OnDestroyController()
         {
+            // A duplicate that removed itself in Initialize set nothing up, and leaves the first
+            // controller, its reference and its race alone.
+            if( instance_ != this )
+            {
+                return;
+            }
 
             // AudioManager can already be gone during teardown. The pitch and volume are reset so
             // the next scene starts from the default BGM state.

@@ -63,6 +63,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ASecondRaceControllerRemovesItselfAndTheRaceGoesOn()
+		{
+			StartRace();
+			var race = RaceController.Instance;
+
+			new GameObject("Race2").AddComponent<RaceController>();
+			Host.Game.Frame();
+
+			Assert.Same(race, RaceController.Instance);
+			Assert.NotNull(Singleton<RaceData>.Instance);
+			WaitFor("Ingame");
+		}
+
+		[Fact]
 		public void ASwipeSteersTheBallSidewaysWithinItsHalfWidth()
 		{
 			StartRace();
