@@ -59,7 +59,9 @@ namespace MIRAVIK {
 			// true.
 			AllowTransition = false;
 			// 次のシーンへ遷移処理の開始
-			dataManager.CurrentSceneIndex = nextSceneIndex_;
+			if (dataManager) {
+				dataManager.CurrentSceneIndex = nextSceneIndex_;
+			}
 			AsyncOperation operation = SceneManager.LoadSceneAsync(nextSceneIndex_, LoadSceneMode.Additive);
 			operation.allowSceneActivation = false;
 
