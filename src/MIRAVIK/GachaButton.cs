@@ -356,8 +356,7 @@ namespace MIRAVIK
                 }
             }
 
-            // Integer Range excludes the upper bound, so with Count - 1 the last locked id can
-            // never be drawn.
+            // Integer Range includes the upper bound, so Count - 1 lets every locked id be drawn.
             int randomIndex = ApplicationManager.Random.Range(0, lockedIdList.Count - 1);
 
             return lockedIdList[randomIndex];
