@@ -424,8 +424,8 @@ namespace MIRAVIK
         /// <returns>どの行の確率表かのインデックス</returns>
         private int LotteryRateData()
         {
-            // Weighted draw: randVal is compared against running totals, e.g. weights 50,30,20
-            // give row 0 for 0..50.
+            // Weighted draw: randVal (Range includes its upper bound) is compared against running
+            // totals, e.g. weights 50,30,20 give row 0 for 0..49.
             int randVal = ApplicationManager.Random.Range(0, GetLockedProbability() - 1);
 
             int index = -1, probability = 0;
@@ -437,7 +437,7 @@ namespace MIRAVIK
                 }
 
                 probability += SingletonMonoBehaviour<MasterTableObject>.Instance.Gacha.LotteryRateDatas[i];
-                if (randVal <= probability)
+                if (randVal < probability)
                 {
                     index = i;
                     break;
