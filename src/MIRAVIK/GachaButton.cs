@@ -278,7 +278,7 @@ namespace MIRAVIK
                 {
                     doOverlap = false;
 
-                    // The range excludes max because this is the integer overload.
+                    // The integer overload includes max.
                     int buf = ApplicationManager.Random.Range(min, max);
 
                     int districtDisplace = Mathf.Abs(buf - (int)gachaStops_[i - 1]);
