@@ -187,7 +187,7 @@ namespace MIRAVIK
                     // Moves the copy by the width of all three, e.g. 3 * 1080 = 3240 for a
                     // 1080-wide image.
                     buf.OffsetX += width_ * pageMoveCount * parts_.Length;
-                    pos.x = (int)(pos.x + buf.OffsetX);
+                    pos.x = (int)(origin_.x + buf.OffsetX);
                 }
 
                 buf.Bg.transform.localPosition = pos;
