@@ -369,7 +369,7 @@ namespace MIRAVIK
 						UpdateMovement(skinChangeMovement_ * TimeManager.DeltaTime / skinChangeSecond_);
 }
 					// 移動される量より一定以下に範囲がなると、座標を合わせてステートを更新
-					if ( skinChangeRange_ < SKIN_MOVE_CALCULATE_FINISH / gachaSkinChangeSecond_ )
+					if ( skinChangeRange_ < SKIN_MOVE_CALCULATE_FINISH / (isGacha_ ? gachaSkinChangeSecond_ : skinChangeSecond_) )
 					{
 						movement_ = 0f;
 						inertia_ = 0f;	// ガチャスキップ効果かもしれないけど慣性を切る
