@@ -154,7 +154,9 @@ namespace MIRAVIK
                 int value_max = CalculateMaxValue();
                 int new_value = Mathf.Clamp(value, 0, value_max);
 
-                if (value_ != new_value)
+                // A first write of zero still draws, as Initialize leaves value_ at zero with
+                // nothing shown.
+                if (value_ != new_value || digitNumber_[0] < 0)
                 {
                     value_ = new_value;
                     isValueChange_ = true;
@@ -836,15 +838,17 @@ namespace MIRAVIK
                 ArrivalNumber(9, generatePoints_[i].transform);
                 digitNumber_[i] = 9;
 
-                if (i > 0 && i % 3 == 0 && commaGeneratePoints_[i / 3 - 1].transform.childCount <= 0)
+                // Commas already shown are drawn again too, so they take the max colour.
+                if (i > 0 && i % 3 == 0)
                 {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
                     ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
                 }
             }
         }
 
         /// <summary>
-        /// Recolours every slot, because all of them were drawn in the max colour.
+        /// Recolours every slot and comma, because all of them were drawn in the max colour.
         /// </summary>
         private void ResetMaxValue()
         {
@@ -853,12 +857,18 @@ namespace MIRAVIK
                 CheckGeneratePointChild(generatePoints_[i].transform);
                 ArrivalNumber(9, generatePoints_[i].transform);
                 digitNumber_[i] = 9;
+
+                if (i > 0 && i % 3 == 0)
+                {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
+                    ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
+                }
             }
         }
 
         /// <summary>
-        /// Redraws the stored digits without changing value_, which is useful after the pooled
-        /// objects were released by hiding.
+        /// Redraws the stored digits and their commas without changing value_, which is useful
+        /// after the pooled objects were released by hiding.
         /// </summary>
         public void ArrivalAgainValue()
         {
@@ -876,6 +886,12 @@ namespace MIRAVIK
 
                 CheckGeneratePointChild(generatePoints_[i].transform);
                 ArrivalNumber(digitNumber_[i], generatePoints_[i].transform);
+
+                if (i > 0 && i % 3 == 0)
+                {
+                    CheckGeneratePointChild(commaGeneratePoints_[i / 3 - 1].transform);
+                    ArrivalComma(commaGeneratePoints_[i / 3 - 1].transform);
+                }
             }
         }
 
@@ -911,11 +927,13 @@ namespace MIRAVIK
         }
 
         /// <summary>
-        /// Clears the stored digits first, so ArrivalAgainValue will not bring the old number back.
+        /// Clears the stored digits first, so ArrivalAgainValue will not bring the old number back,
+        /// and lays the places out for the one digit left.
         /// </summary>
         public void Hide()
         {
             value_ = 0;
+            AlignmentReset();
             ArrivalValue();
             SetVisible(false);
         }

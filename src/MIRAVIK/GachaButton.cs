@@ -278,7 +278,7 @@ namespace MIRAVIK
                 {
                     doOverlap = false;
 
-                    // The range excludes max because this is the integer overload.
+                    // The integer overload includes max.
                     int buf = ApplicationManager.Random.Range(min, max);
 
                     int districtDisplace = Mathf.Abs(buf - (int)gachaStops_[i - 1]);
@@ -356,8 +356,7 @@ namespace MIRAVIK
                 }
             }
 
-            // Integer Range excludes the upper bound, so with Count - 1 the last locked id can
-            // never be drawn.
+            // Integer Range includes the upper bound, so Count - 1 lets every locked id be drawn.
             int randomIndex = ApplicationManager.Random.Range(0, lockedIdList.Count - 1);
 
             return lockedIdList[randomIndex];
@@ -425,8 +424,8 @@ namespace MIRAVIK
         /// <returns>どの行の確率表かのインデックス</returns>
         private int LotteryRateData()
         {
-            // Weighted draw: randVal is compared against running totals, e.g. weights 50,30,20
-            // give row 0 for 0..50.
+            // Weighted draw: randVal (Range includes its upper bound) is compared against running
+            // totals, e.g. weights 50,30,20 give row 0 for 0..49.
             int randVal = ApplicationManager.Random.Range(0, GetLockedProbability() - 1);
 
             int index = -1, probability = 0;
@@ -438,7 +437,7 @@ namespace MIRAVIK
                 }
 
                 probability += SingletonMonoBehaviour<MasterTableObject>.Instance.Gacha.LotteryRateDatas[i];
-                if (randVal <= probability)
+                if (randVal < probability)
                 {
                     index = i;
                     break;
