@@ -52,7 +52,6 @@ namespace DRATERIA
       private int oldComboNum_ = 0;
       private Animator comboAnim_;
       private bool isComboIdle = false;
-#if true
       [SerializeField]
       private BitmapDigit nowLevel_;
       [SerializeField]
@@ -61,7 +60,6 @@ namespace DRATERIA
       private BitmapDigit maxLevel_;
       [SerializeField]
       private BitmapDigit maxLevelMax_;
-#endif
       [SerializeField]
       private Slider gauge_;
       public float Gauge {
@@ -110,12 +108,10 @@ namespace DRATERIA
         get { return tutorialAnimeFinish_; }
         set { tutorialAnimeFinish_ = value; }
       }
-#if true
       [SerializeField]
       private Animator ribbonL_;
       [SerializeField]
       private Animator ribbonR_;
-#endif
       [SerializeField]
       [Tooltip("おばあちゃん画像")]
       private GameObject bbaImage_;
@@ -127,14 +123,12 @@ namespace DRATERIA
       [SerializeField]
       [Tooltip("おばあちゃん画像移動終了位置")]
       private RectTransform endPosition_;
-#if true
       [SerializeField]
       private Button coinDashButton_;
       [SerializeField]
       private GameObject coinGaugeEffect_;
-#endif
 
-      private MasterController masterControlller_;
+      private MasterController masterController_;
       private bool isEnableDashButton;
       private float dashTime_;
       private float dashCount_;
@@ -149,7 +143,6 @@ namespace DRATERIA
         get { return newImage_.activeSelf; }
         set { newImage_.SetActive( value ); }
       }
-#if true
       [SerializeField]
       private GameObject gimmickPoisonScreen_;
 
@@ -159,7 +152,6 @@ namespace DRATERIA
       [SerializeField]
       private Animator broomAnim_;
       private bool isBroom_;
-#endif
 
       /// <summary>
       /// スタートする。
@@ -206,14 +198,14 @@ namespace DRATERIA
 
         if (SingletonMonoBehaviour<ApplicationManager>.Instance.CharacterMasterObject != null)
         {
-          masterControlller_ = SingletonMonoBehaviour<ApplicationManager>.Instance.CharacterMasterObject.GetComponent<MasterController>();
-          masterControlller_.OnGimmickPoisonScreenStart = GimmickPoisonScreenStart;
-          masterControlller_.OnGimmickPoisonScreenClear = GimmickPoisonScreenClear;
-          masterControlller_.OnGimmickSplashStart = GimmickSplashStart;
-          masterControlller_.OnGimmickSplashClear = GimmickSplashClear;
-          masterControlller_.OnGimmickWindStart = GimmickWindStart;
-          masterControlller_.OnGimmickWindClear = GimmickWindClear;
-          masterControlller_.OnGimmickWindProcessing = GimmickWindProcessing;
+          masterController_ = SingletonMonoBehaviour<ApplicationManager>.Instance.CharacterMasterObject.GetComponent<MasterController>();
+          masterController_.OnGimmickPoisonScreenStart = GimmickPoisonScreenStart;
+          masterController_.OnGimmickPoisonScreenClear = GimmickPoisonScreenClear;
+          masterController_.OnGimmickSplashStart = GimmickSplashStart;
+          masterController_.OnGimmickSplashClear = GimmickSplashClear;
+          masterController_.OnGimmickWindStart = GimmickWindStart;
+          masterController_.OnGimmickWindClear = GimmickWindClear;
+          masterController_.OnGimmickWindProcessing = GimmickWindProcessing;
         }
 
         // ダッシュ
@@ -247,15 +239,15 @@ namespace DRATERIA
       {
         base.ContentFinish();
 
-        if (masterControlller_ != null)
+        if (masterController_ != null)
         {
-          masterControlller_.OnGimmickPoisonScreenStart = null;
-          masterControlller_.OnGimmickPoisonScreenClear = null;
-          masterControlller_.OnGimmickSplashStart = null;
-          masterControlller_.OnGimmickSplashClear = null;
-          masterControlller_.OnGimmickWindStart = null;
-          masterControlller_.OnGimmickWindClear = null;
-          masterControlller_.OnGimmickWindProcessing = null;
+          masterController_.OnGimmickPoisonScreenStart = null;
+          masterController_.OnGimmickPoisonScreenClear = null;
+          masterController_.OnGimmickSplashStart = null;
+          masterController_.OnGimmickSplashClear = null;
+          masterController_.OnGimmickWindStart = null;
+          masterController_.OnGimmickWindClear = null;
+          masterController_.OnGimmickWindProcessing = null;
         }
       }
 
@@ -331,8 +323,8 @@ namespace DRATERIA
         if (bbaImage_ != null && endPosition_ != null && startPosition_ != null)
         {
           //更新位置
-          Vector3 win = endPosition_.localPosition - startPosition_.localPosition;
-          bbaImage_.transform.localPosition = startPosition_.localPosition + win * rate;
+          Vector3 span = endPosition_.localPosition - startPosition_.localPosition;
+          bbaImage_.transform.localPosition = startPosition_.localPosition + span * rate;
         }
       }
 
@@ -356,9 +348,9 @@ namespace DRATERIA
 
       public void OnCoinDash()
       {
-        if (masterControlller_ != null && isEnableDashButton && masterControlller_.OnSelfDash())
+        if (masterController_ != null && isEnableDashButton && masterController_.OnSelfDash())
         {
-          dashTime_ = masterControlller_.DashParam.dashTime_;
+          dashTime_ = masterController_.DashParam.dashTime_;
           dashCount_ = dashTime_;
           coinDashButton_.interactable = false;
           AudioManager.PlaySe(AudioIndex.Se.CoinDash, 0, false);
@@ -439,7 +431,7 @@ namespace DRATERIA
 
       public void GimmickPoisonScreenStart(float effectTime, float dashSpeed)
       {
-        if ((bool)gimmickPoisonScreen_)
+        if (gimmickPoisonScreen_)
         {
           GimmickPoisonScreen poisonScreen = gimmickPoisonScreen_.GetComponent<GimmickPoisonScreen>();
           poisonScreen.FadeIn(effectTime, dashSpeed);
@@ -448,7 +440,7 @@ namespace DRATERIA
 
       public void GimmickPoisonScreenClear()
       {
-        if ((bool)gimmickPoisonScreen_)
+        if (gimmickPoisonScreen_)
         {
           GimmickPoisonScreen poisonScreen = gimmickPoisonScreen_.GetComponent<GimmickPoisonScreen>();
           poisonScreen.Clear();
