@@ -62,12 +62,12 @@ namespace DRATERIA
 
         // Six categories are built, so the three fixed slots below always have an entry.
         PlayCheckData[] playCheckDatas = new PlayCheckData[]{
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.PlayTimeTable, (int)raceStatus.ElapsedTime),
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.BoostNumTable, raceStatus.ItemBoostNum),
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.HitBarricadeTable, raceStatus.HitBarricadeNum),
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.CoinComboTable, raceStatus.MaxCombo),
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.MeatNumTable, raceStatus.MeatNum),
-          new ContentPlayCheckController.PlayCheckData(playCheckTable.AcornNumTable, raceStatus.AcornNum)
+          new PlayCheckData(playCheckTable.PlayTimeTable, (int)raceStatus.ElapsedTime),
+          new PlayCheckData(playCheckTable.BoostNumTable, raceStatus.ItemBoostNum),
+          new PlayCheckData(playCheckTable.HitBarricadeTable, raceStatus.HitBarricadeNum),
+          new PlayCheckData(playCheckTable.CoinComboTable, raceStatus.MaxCombo),
+          new PlayCheckData(playCheckTable.MeatNumTable, raceStatus.MeatNum),
+          new PlayCheckData(playCheckTable.AcornNumTable, raceStatus.AcornNum)
         };
         // Sorts from highest status rank down, and on equal ranks the higher table priority comes
         // first. Slot 0 is the best-rated category and also supplies the title.
