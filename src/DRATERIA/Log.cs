@@ -10,7 +10,7 @@ namespace DRATERIA
     /// </summary>
     public static class Log
     {
-        private const string CONDITINAL_SYMBOL = "OO_ENABLE_LOG";
+        private const string CONDITIONAL_SYMBOL = "OO_ENABLE_LOG";
         private const string EDITOR_SYMBOL = "UNITY_EDITOR";
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void PrintFormat( string format, params object[] args )
         {
@@ -30,7 +30,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void Printf( string format, params object[] args )
         {
@@ -41,7 +41,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void PrintWarningFormat( string format, params object[] args )
         {
@@ -53,7 +53,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void Warningf( string format, params object[] args )
         {
@@ -64,7 +64,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void PrintErrorFormat( string format, params object[] args )
         {
@@ -75,7 +75,7 @@ namespace DRATERIA
         /// </summary>
         /// <param name="format">出力文字</param>
         /// <param name="args">パラメータ</param>
-        [Conditional( CONDITINAL_SYMBOL )]
+        [Conditional( CONDITIONAL_SYMBOL )]
         [Conditional( EDITOR_SYMBOL )]
         public static void Errorf( string format, params object[] args )
         {
