@@ -150,20 +150,20 @@ namespace DRATERIA
 			// t in [0,1] spans the whole curve. For example, with 5 points Num is 4, so t=0.6
 			// becomes 2.4, which is segment 2 at s=0.4.
 			t *= Num;
-			int round = (int)Mathf.Floor(t);
-			if (round < 0)
+			int segment = (int)Mathf.Floor(t);
+			if (segment < 0)
 			{
-				round = 0;
+				segment = 0;
 			}
-			else if (round >= Num)
+			else if (segment >= Num)
 			{
-				round = Num - 1;
+				segment = Num - 1;
 			}
-			float repeat = t - round;
+			float s = t - segment;
 
-			position.x = paramX_.a_[round] + (paramX_.b_[round] + (paramX_.c_[round] + paramX_.d_[round] * repeat) * repeat) * repeat;
-			position.y = paramY_.a_[round] + (paramY_.b_[round] + (paramY_.c_[round] + paramY_.d_[round] * repeat) * repeat) * repeat;
-			position.z = paramZ_.a_[round] + (paramZ_.b_[round] + (paramZ_.c_[round] + paramZ_.d_[round] * repeat) * repeat) * repeat;
+			position.x = paramX_.a_[segment] + (paramX_.b_[segment] + (paramX_.c_[segment] + paramX_.d_[segment] * s) * s) * s;
+			position.y = paramY_.a_[segment] + (paramY_.b_[segment] + (paramY_.c_[segment] + paramY_.d_[segment] * s) * s) * s;
+			position.z = paramZ_.a_[segment] + (paramZ_.b_[segment] + (paramZ_.c_[segment] + paramZ_.d_[segment] * s) * s) * s;
 		}
 
 	}
