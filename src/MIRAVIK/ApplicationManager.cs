@@ -124,25 +124,25 @@ namespace MIRAVIK
                 enabled = false;
             }
 
-            const int viewLenght = 1280;
+            const int viewLength = 1280;
             // Scales so the longer side becomes 1280. Example: 1920x1080 gives 1280/1920 ≈ 0.667,
             // so the short side is (int)(0.667*1080) = 720 and the resolution is 1280x720. A
             // portrait 1080x1920 screen gives 720x1280.
-            var viewRate = viewLenght/(float)(Screen.width < Screen.height ? Screen.height : Screen.width);
+            var viewRate = viewLength/(float)(Screen.width < Screen.height ? Screen.height : Screen.width);
 
             // Only shrinks; screens whose longer side is 1280 or less keep their resolution.
             if( viewRate < 1.0f )
             {
-                int widht  = (int)(viewRate*(Screen.width  < Screen.height ? Screen.width  : Screen.height));
-                int height = (int)viewLenght;
+                int width  = (int)(viewRate*(Screen.width  < Screen.height ? Screen.width  : Screen.height));
+                int height = viewLength;
 
                 if( Screen.width < Screen.height )
                 {
-                    Screen.SetResolution( widht, height, true );
+                    Screen.SetResolution( width, height, true );
                 }
                 else
                 {
-                    Screen.SetResolution( height, widht, true );
+                    Screen.SetResolution( height, width, true );
                 }
             }
         }
@@ -318,8 +318,8 @@ namespace MIRAVIK
         private void RequestLoadResidentResource()
         {
             // 常駐データロードリクエスト
-            var ballTable = SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.SelectedBallId;
-            var table = SingletonMonoBehaviour<MasterTableObject>.Instance.Ball.Map[ballTable];
+            var ballId = SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.SelectedBallId;
+            var table = SingletonMonoBehaviour<MasterTableObject>.Instance.Ball.Map[ballId];
             // The null check keeps a second call from issuing a second load request. If no ball
             // table is found, nothing loads and SetupData skips the model.
             if( table != null && loadBallData_ == null )
