@@ -41,7 +41,7 @@ namespace MIRAVIK
 			base.Awake();
 
 			// SEとBGMの最大数で配列を確保
-			seDatas_ = new AudioResources.SeData[65];
+			seDatas_ = new AudioResources.SeData[AudioIndex.SeNum];
 			for (int i = 0; i < seDatas_.Length; ++i)
 			{
 				seDatas_[i] = new AudioResources.SeData();
@@ -49,7 +49,7 @@ namespace MIRAVIK
 				seDatas_[i].Clip = null;
 			}
 
-			bgmDatas_ = new AudioResources.BgmData[8];
+			bgmDatas_ = new AudioResources.BgmData[AudioIndex.BgmNum];
 			for (int i = 0; i < bgmDatas_.Length; ++i)
 			{
 				bgmDatas_[i] = new AudioResources.BgmData();
@@ -57,7 +57,7 @@ namespace MIRAVIK
 				bgmDatas_[i].Clip = null;
 			}
 
-			bgmPlayers_ = new BgmPlayer[8];
+			bgmPlayers_ = new BgmPlayer[AudioIndex.BgmNum];
 			for (int i = 0; i < bgmPlayers_.Length; ++i)
 			{
 				// Each BGM index gets its own player component, so different tracks can fade
@@ -66,7 +66,7 @@ namespace MIRAVIK
 				bgmPlayers_[i].SetFadeSec(defaultBgmFadeTimeSec_);
 			}
 
-			sePlayers_ = new Se2DPlayer[65];
+			sePlayers_ = new Se2DPlayer[AudioIndex.SeNum];
 			for (int i = 0; i < sePlayers_.Length; ++i)
 			{
 				sePlayers_[i] = gameObject.AddComponent<Se2DPlayer>();
