@@ -174,7 +174,7 @@ public class BallController : MonoBehaviour
             
         
 
-        ballModel_ = (GameObject)Instantiate(prefab);
+        ballModel_ = Instantiate(prefab);
         if(ballModel_ == null)
         {
             return;
@@ -845,7 +845,7 @@ public class BallController : MonoBehaviour
     public void OnGimmickAttack(GameObject target)
     {
         //ポインタを取得するためにここも Instantiate する
-        GameObject bullet = (GameObject)Instantiate(gimmickBullet);
+        GameObject bullet = Instantiate(gimmickBullet);
         GimmickBullet b = bullet.GetComponent<GimmickBullet>();
 
         b.Shot(transform.position, target);
