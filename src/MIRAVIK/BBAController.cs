@@ -276,15 +276,15 @@ namespace MIRAVIK
                 // none was crossed, speed_ stays as it was.
                 if( 0 < table_.baseSpeeds_.Length )
                 {
-                    BBATable.BaseSpeedData lastMileage = table_.baseSpeeds_[table_.baseSpeeds_.Length - 1];
-                    if( lastMileage.Mileage <= currentMileage )
+                    BBATable.BaseSpeedData lastBaseSpeed = table_.baseSpeeds_[table_.baseSpeeds_.Length - 1];
+                    if( lastBaseSpeed.Mileage <= currentMileage )
                     {
-                        speed_ = lastMileage.Speed;
+                        speed_ = lastBaseSpeed.Speed;
                         // 接近距離の補正が設定されている場合は更新.
-                        if( 0 < lastMileage.ApproachDistance &&
-                            approachDistance_ != lastMileage.ApproachDistance )
+                        if( 0 < lastBaseSpeed.ApproachDistance &&
+                            approachDistance_ != lastBaseSpeed.ApproachDistance )
                         {
-                            approachDistance_ = lastMileage.ApproachDistance;
+                            approachDistance_ = lastBaseSpeed.ApproachDistance;
                         }
                     }
                     else
@@ -293,15 +293,15 @@ namespace MIRAVIK
 
                         for( int i = 0; i < table_.baseSpeeds_.Length; ++i )
                         {
-                            BBATable.BaseSpeedData mileage = table_.baseSpeeds_[i];
+                            BBATable.BaseSpeedData baseSpeed = table_.baseSpeeds_[i];
                            
-                            float mil = (float)mileage.Mileage;
+                            float mileage = (float)baseSpeed.Mileage;
                             // The window is [previousMileage_, currentMileage], so an entry
                             // sitting exactly on the previous mileage can match on two frames in a
                             // row. That is harmless, because it sets the same speed again.
-                            if( previousMileage_ <= mil && mil <= currentMileage )
+                            if( previousMileage_ <= mileage && mileage <= currentMileage )
                             {
-                                currentBaseSpeed = mileage;
+                                currentBaseSpeed = baseSpeed;
                             }
                             else if( currentBaseSpeed != null)
                             {
