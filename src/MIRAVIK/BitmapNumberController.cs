@@ -91,10 +91,10 @@ namespace MIRAVIK
             bitmapNumber_.Enable();
             // Sizes to the sprite's pixel rect, so each glyph keeps its native size even though
             // layout uses a fixed pitch.
-            Vector2 rect = new Vector2(spriteNumber_[number_].rect.width, spriteNumber_[number_].rect.height);
-            if (rect_.sizeDelta != rect)
+            Vector2 size = new Vector2(spriteNumber_[number_].rect.width, spriteNumber_[number_].rect.height);
+            if (rect_.sizeDelta != size)
             {
-                rect_.sizeDelta = rect;
+                rect_.sizeDelta = size;
             }
 
             return true;
@@ -123,10 +123,10 @@ namespace MIRAVIK
 
             image_.sprite = comma_;
             bitmapNumber_.Enable();
-            Vector2 rect = new Vector2(comma_.rect.width, comma_.rect.height);
-            if (rect_.sizeDelta != rect)
+            Vector2 size = new Vector2(comma_.rect.width, comma_.rect.height);
+            if (rect_.sizeDelta != size)
             {
-                rect_.sizeDelta = rect;
+                rect_.sizeDelta = size;
             }
 
             return true;
