@@ -97,7 +97,7 @@ namespace MIRAVIK
 
             var data = SingletonMonoBehaviour<ApplicationManager>.Instance.AppData;
 
-            bool ret = false;
+            bool complete = false;
 
             switch (record.Type)
             {
@@ -108,7 +108,7 @@ namespace MIRAVIK
                         var stage = (StageType)record.IntParam1;
                         int targetScore = record.IntParam2;
                         int maxScore = data.GetHighScore(stage);
-                        ret = maxScore >= targetScore;
+                        complete = maxScore >= targetScore;
                     }
                     break;
 
@@ -116,7 +116,7 @@ namespace MIRAVIK
                     {
                         int targetScore = record.IntParam1;
                         int score = data.TotalScore;
-                        ret = score >= targetScore;
+                        complete = score >= targetScore;
                     }
                     break;
 
@@ -124,7 +124,7 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int nowNum = data.GetUnlockedBallNum();
-                        ret = nowNum >= targetNum;
+                        complete = nowNum >= targetNum;
                     }
                     break;
 
@@ -135,7 +135,7 @@ namespace MIRAVIK
                         // プレイ中の最大所持コイン数
                         int max = data.PickedUpCoinMax;
 
-                        ret = max >= targetMax;
+                        complete = max >= targetMax;
                     }
                     break;
 
@@ -146,7 +146,7 @@ namespace MIRAVIK
                         // 累計でとったコインの数
                         int num = data.TotalCoinNum;
 
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -154,7 +154,7 @@ namespace MIRAVIK
                     {
                         int targetRank = record.IntParam1;
                         int rank = data.CalculateRank(SingletonMonoBehaviour<MasterTableObject>.Instance);
-                        ret = rank >= targetRank;
+                        complete = rank >= targetRank;
                     }
                     break;
 
@@ -163,7 +163,7 @@ namespace MIRAVIK
                         int targetNum = record.IntParam1;
                         // Play count is measured by game overs.
                         int num = data.TotalGameOverNum;
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -171,7 +171,7 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int num = data.TotalAppleNum;
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -179,7 +179,7 @@ namespace MIRAVIK
                     {
                         int targetCombo = record.IntParam1;
                         int num = data.CoinComboMax;
-                        ret = num >= targetCombo;
+                        complete = num >= targetCombo;
                     }
                     break;
 
@@ -187,7 +187,7 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int num = data.GetTotalBossFinishNum(StageType.Alice);
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -195,7 +195,7 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int num = data.GetTotalBossFinishNum(StageType.HanselAndGretel);
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -203,7 +203,7 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int num = data.TotalMeatNum;
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
 
@@ -211,12 +211,12 @@ namespace MIRAVIK
                     {
                         int targetNum = record.IntParam1;
                         int num = data.TotalAcornNum;
-                        ret = num >= targetNum;
+                        complete = num >= targetNum;
                     }
                     break;
             }
 
-            return ret;
+            return complete;
         }
 
         /// <summary>

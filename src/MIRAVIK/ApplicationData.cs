@@ -593,18 +593,18 @@ namespace MIRAVIK
 		/// <param name="id">Identifier.</param> 
 		public Ball GetBall(int id)
 		{
-			Ball ret = null;
+			Ball ball = null;
 
 			if (balls_ != null) {
 				for (int i = 0; i < balls_.Length; ++i) {
 					if (balls_[i].Id == id) {
-						ret = balls_[i];
+						ball = balls_[i];
 						break;
 					}
 				}
 			}
 
-			return ret;
+			return ball;
 		}
 
 		/// <summary>
@@ -612,17 +612,17 @@ namespace MIRAVIK
 		/// </summary>
 		public int GetUnlockedBallNum()
 		{
-			int ret = 0;
+			int unlockedNum = 0;
 
 			if (balls_ != null) {
 				foreach (var ball in balls_) {
 					if (ball.Unlocked) {
-						ret += 1;
+						unlockedNum += 1;
 					}
 				}
 			}
 
-			return ret;
+			return unlockedNum;
 		}
 
 		/// <summary>
@@ -630,13 +630,13 @@ namespace MIRAVIK
 		/// </summary>
 		public int GetBallMax()
 		{
-			int ret = 0;
+			int max = 0;
 
 			if (balls_ != null) {
-				ret = balls_.Length;
+				max = balls_.Length;
 			}
 
-			return ret;
+			return max;
 		}
 
 		/// <summary>
@@ -715,7 +715,7 @@ namespace MIRAVIK
 		/// <param name="masterTable">マスターテーブル.</param>
 		public bool ObtainReward(int rewardId, MasterTableObject masterTable)
 		{
-			var ret = false;
+			var obtained = false;
 			var rewardMap = masterTable.Reward;
 			// The reward id must be both in the master map and in rewardInfos_; if either lookup
 			// misses, nothing is granted.
@@ -740,24 +740,24 @@ namespace MIRAVIK
 						case RewardType.Coin:
 							// コインを付与する
 							AddCoin(reward.Value0);
-							ret = true;
+							obtained = true;
 							break;
 						case RewardType.Ball:
 							// A ball id that is not in balls_ is ignored, but the reward is still
 							// marked obtained.
 							UnlockBall(reward.Value0);
-							ret = true;
+							obtained = true;
 							break;
 						}
 
 						// 受け取った
-						if (ret) {
+						if (obtained) {
 							rewardInfo.Obtained = true;
 						}
 					}
 				}
 			}
-			return ret;
+			return obtained;
 		}
 
 		/// <summary>
@@ -937,9 +937,9 @@ namespace MIRAVIK
 			if (index < 0 || index >= reviewAlreadyRead_.Length) {
 				return true;
 			}
-			var ret = reviewAlreadyRead_[index];
+			var alreadyRead = reviewAlreadyRead_[index];
 			reviewAlreadyRead_[index] = true;
-			return ret;
+			return alreadyRead;
 		}
 
 		private bool isReviewSelect_;
@@ -966,18 +966,18 @@ namespace MIRAVIK
 		{
 			// Checking continues after a failure, and any failed test leaves the result false. A
 			// false result means the saved layout does not match the current tables.
-			var ret = true;
+			var valid = true;
 
 			if (Version != CURRENT_VERSION) {
 				// バージョンが異なる場合はエラー
-				ret = false;
+				valid = false;
 			}
 
 			var ballTable = masterTable.Ball;
 			// balls_ is dereferenced here without a null test, so it must already exist.
 			if (ballTable.Elements.Length != balls_.Length) {
 				// チェックする球の数が異なる場合もエラー
-				ret = false;
+				valid = false;
 			} else {
 				// The count is equal and every table id is found, so the sets match when the ids
 				// are unique.
@@ -990,7 +990,7 @@ namespace MIRAVIK
 						}
 					}
 					if (!bValid) {
-						ret = false;
+						valid = false;
 						break;
 					}
 				}
@@ -998,10 +998,10 @@ namespace MIRAVIK
 
 			var rewardTable = masterTable.Reward;
 			if (rewardInfos_ == null) {
-				ret = false;
+				valid = false;
 			} else if (rewardTable.Elements.Length != rewardInfos_.Length) {
 				// チェックするリワード数が異なる場合エラー
-				ret = false;
+				valid = false;
 			} else {
 				for (int i = 0; i < rewardTable.Elements.Length; ++i) {
 					bool bValid = false;
@@ -1012,7 +1012,7 @@ namespace MIRAVIK
 						}
 					}
 					if (!bValid) {
-						ret = false;
+						valid = false;
 						break;
 					}
 				}
@@ -1020,10 +1020,10 @@ namespace MIRAVIK
 
 			var storyTable = masterTable.Story;
 			if (storyInfos_ == null) {
-				ret = false;
+				valid = false;
 			} else if (storyTable.Elements.Length != storyInfos_.Length) {
 				// チェックするストーリー数が異なる場合エラー
-				ret = false;
+				valid = false;
 			} else {
 				for (int i = 0; i < storyTable.Elements.Length; ++i) {
 					bool bValid = false;
@@ -1035,13 +1035,13 @@ namespace MIRAVIK
 						}
 					}
 					if (!bValid) {
-						ret = false;
+						valid = false;
 						break;
 					}
 				}
 			}
 
-			return ret;
+			return valid;
 		}
 
 		/// <summary>
