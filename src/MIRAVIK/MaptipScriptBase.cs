@@ -146,8 +146,8 @@ namespace MIRAVIK
 		/// </summary>
 		public bool IsSequenceMaptip (int maptipID)
 		{
-			var component = GetComponent<MaptipCommon> ();
-			if (component.ID == maptipID) {
+			var maptipCommon = GetComponent<MaptipCommon> ();
+			if (maptipCommon.ID == maptipID) {
 				return true;
 			}
 			if (SameMaptipList_ != null) {
@@ -179,10 +179,10 @@ namespace MIRAVIK
 			}
 			// Step goals come only once the last listed goal is passed.
 			var goalArray = stageData.GoalMilageArray;
-			var goalheremileage = stageManager.LastGoalMilage + stageData.GoalMilageStep;
+			var stepGoalMileage = stageManager.LastGoalMilage + stageData.GoalMilageStep;
 			if ((goalArray.Length == 0 || goalArray [goalArray.Length - 1] <= stageManager.LastGoalMilage)
-				&& stageManager.LastGoalMilage < goalheremileage && raceStatus.Mileage > goalheremileage) {
-				stageManager.LastGoalMilage = goalheremileage;
+				&& stageManager.LastGoalMilage < stepGoalMileage && raceStatus.Mileage > stepGoalMileage) {
+				stageManager.LastGoalMilage = stepGoalMileage;
 				return true;
 			}
 			return false;

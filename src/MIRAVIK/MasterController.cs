@@ -898,10 +898,10 @@ namespace MIRAVIK {
 				return;
 			}
 			
-			var	df = Vector3.Distance( Ball.transform.position, continuedPoint );
+			var	distance = Vector3.Distance( Ball.transform.position, continuedPoint );
 
 			// With ContinuedStartPoint at zero, any movement at all ends the return-run state.
-			if ( df > ContinuedStartPoint.magnitude ){
+			if ( distance > ContinuedStartPoint.magnitude ){
 
 				if ( figureController_ != null ){
 					figureController_.FinishContinue();
@@ -1071,15 +1071,15 @@ namespace MIRAVIK {
 				for ( int i=0 ; i<info.Route.Count-1 ; ++i ) {
 					Vector3 back = info.Route[ i ].transform.position;
 					Vector3 front = info.Route[ i+1 ].transform.position;
-					Vector3 projectPoint = ( front - back );
+					Vector3 segment = ( front - back );
 					Vector3 centerPoint = Vector3.Lerp( back, front, 0.5f );
-					Vector3 progressProject = Vector3.Project( position - back, projectPoint );
+					Vector3 progressProject = Vector3.Project( position - back, segment );
 
 					// The segment is a candidate only when the projection is no longer than the
 					// segment. Among candidates, the one whose midpoint is nearest the position
 					// wins. The length check does not reject a point behind the back end, because
 					// the projection's length ignores its direction.
-					if ( projectPoint.sqrMagnitude >= (progressProject).sqrMagnitude &&
+					if ( segment.sqrMagnitude >= (progressProject).sqrMagnitude &&
 							 Vector3.Distance( centerPoint, position ) < distance ) {
 						route.back = back;
 						route.front = front;

@@ -47,12 +47,12 @@ namespace MIRAVIK
 
 			// Both axes are divided by the screen width, so the same drag length turns the ball
 			// equally either way.
-			float a = ((oldPosition_.x - inputInfo.position.x) / screenSize.x) * inputScale;
-			float b = ((inputInfo.position.y - oldPosition_.y) / screenSize.x) * inputScale;
+			float dragX = ((oldPosition_.x - inputInfo.position.x) / screenSize.x) * inputScale;
+			float dragY = ((inputInfo.position.y - oldPosition_.y) / screenSize.x) * inputScale;
 
 			// A vertical drag turns around X and a horizontal drag around Y; a full screen width
 			// at scale 1 turns 360 degrees.
-			Vector3 angle = new Vector3 (b * RollingAngleRate, a * RollingAngleRate, 0f);
+			Vector3 angle = new Vector3 (dragY * RollingAngleRate, dragX * RollingAngleRate, 0f);
 
 			// ボールだけ回転.
 			master_.BallPreviewRoll (angle);

@@ -36,8 +36,8 @@ namespace MIRAVIK
 
 		public void UpdateInput(TouchInterfaceBase.InputInfo inputInfo, Vector2 screenSize, float inputScale){
 			// Horizontal drag only, as a fraction of screen width times the input scale.
-			float a = ((inputInfo.position.x - oldPosition_.x) / screenSize.x) * inputScale;
-			Vector3 move = new Vector3 (a,0,0);
+			float dragX = ((inputInfo.position.x - oldPosition_.x) / screenSize.x) * inputScale;
+			Vector3 move = new Vector3 (dragX,0,0);
 			// Overwrites Movement every frame with this frame's delta rather than adding to it.
 			scrollBg_.Movement = move;
 

@@ -40,10 +40,10 @@ namespace MIRAVIK
 		}
 
 		public void UpdateInput(TouchInterfaceBase.InputInfo inputInfo, Vector2 screenSize, float inputScale){
-			float a = ((inputInfo.position.x - oldPosition_.x) / screenSize.x) * inputScale;
+			float dragX = ((inputInfo.position.x - oldPosition_.x) / screenSize.x) * inputScale;
 			// Unlike the ball, each axis is divided by its own screen dimension.
-			float b = ((inputInfo.position.y - oldPosition_.y) / screenSize.y) * inputScale;
-			selectCanvas_.InputMovement = new Vector2 (a, b);
+			float dragY = ((inputInfo.position.y - oldPosition_.y) / screenSize.y) * inputScale;
+			selectCanvas_.InputMovement = new Vector2 (dragX, dragY);
 			selectCanvas_.InputPosition = new Vector2 (inputInfo.position.x / screenSize.x, inputInfo.position.y / screenSize.y);
 
 			oldPosition_ = inputInfo.position;

@@ -22,7 +22,7 @@ namespace MIRAVIK
 
             // Throws if the component has no child named "Particles".
             var particleObject = component.transform.FindChild("Particles").gameObject;
-			for(int ii = particleObject.transform.childCount, i = 0; i < ii; ++i)
+			for(int childCount = particleObject.transform.childCount, i = 0; i < childCount; ++i)
             {
                 var tr = particleObject.transform.GetChild(i);
                 if (tr == null) { continue; }
