@@ -124,8 +124,7 @@ namespace MIRAVIK
 			var param = new NextParam (routeIndex, passedCount);
 			var index = NextMaptipIndex (param);
 			// The pieces in this set are chained one after another along a single route.
-			var maptips = NextMaptipSet_ [index].Maptips;
-			return maptips;
+			return NextMaptipSet_ [index].Maptips;
 		}
 
 		public GameObject GetPlacementData (int passedCount, int instantiateCount)

@@ -37,9 +37,8 @@ namespace MIRAVIK
 		public void UpdateInput(TouchInterfaceBase.InputInfo inputInfo, Vector2 screenSize, float inputScale){
 			// Horizontal drag only, as a fraction of screen width times the input scale.
 			float dragX = ((inputInfo.position.x - oldPosition_.x) / screenSize.x) * inputScale;
-			Vector3 move = new Vector3 (dragX,0,0);
 			// Overwrites Movement every frame with this frame's delta rather than adding to it.
-			scrollBg_.Movement = move;
+			scrollBg_.Movement = new Vector3 (dragX,0,0);
 
 			// The previous position is never reset in BeginInput, so the first delta of a drag is
 			// measured from where the last drag ended.

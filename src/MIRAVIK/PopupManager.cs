@@ -33,7 +33,7 @@ namespace MIRAVIK
                 return null;
             }
 
-            GameObject go = (GameObject)Instantiate(selectedPopup.gameObject);
+            GameObject go = Instantiate(selectedPopup.gameObject);
             // worldPositionStays false keeps the prefab's layout relative to the canvas.
             go.transform.SetParent(canvas_.transform, false);
 

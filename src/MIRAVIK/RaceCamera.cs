@@ -62,7 +62,7 @@ namespace MIRAVIK
         {
             if(time<=0f)
             {
-                base.GetComponent<Camera>().fieldOfView = targetFov;
+                GetComponent<Camera>().fieldOfView = targetFov;
                 startFov_ = 0.0f;
                 targetFov_ = 0.0f;
                 endTimeFov_ = 0.0f;
@@ -70,7 +70,7 @@ namespace MIRAVIK
             }
             else
             {
-                startFov_ = base.GetComponent<Camera>().fieldOfView;
+                startFov_ = GetComponent<Camera>().fieldOfView;
                 targetFov_ = targetFov;
                 endTimeFov_ = time;
                 timerFov_ = 0.0f;
@@ -142,7 +142,7 @@ namespace MIRAVIK
             SendMessageManager.Instance.AddReceiver(this, "OnLookDirection");
 
             // The starting FOV is saved here as the target that ResetAnimationFov goes back to.
-            originalFov_ = base.GetComponent<Camera>().fieldOfView;
+            originalFov_ = GetComponent<Camera>().fieldOfView;
         }
 
         private void LateUpdate()
@@ -208,7 +208,7 @@ namespace MIRAVIK
                 // The lerp uses the timer value from before this frame's step, and the final frame
                 // is handled by ClearAnimationFov. So the exact target FOV may never be written
                 // when the animation ends.
-                base.GetComponent<Camera>().fieldOfView = Mathf.Lerp(startFov_,targetFov_,timerFov_/endTimeFov_);
+                GetComponent<Camera>().fieldOfView = Mathf.Lerp(startFov_,targetFov_,timerFov_/endTimeFov_);
                 timerFov_ += TimeManager.DeltaTime;
 
                 if(timerFov_ >= endTimeFov_)

@@ -26,7 +26,7 @@ namespace MIRAVIK
 
 
 
-        public override int SceneIndex { get { return (int)MIRAVIK.SceneIndex.Race; } }
+        public override int SceneIndex { get { return MIRAVIK.SceneIndex.Race; } }
 
         public static RaceController Instance { get { return RaceController.instance_; } }
 
