@@ -61,7 +61,7 @@ namespace MIRAVIK
 			Tunnel,
 		}
 
-		public bool IsOpening { get { return RaceController.Instance.CurrentSceneStateId == 0; } }
+		public bool IsOpening { get { return RaceController.Instance.CurrentSceneStateId == (int)RaceController.StateId.Opening; } }
 
 		protected RaceData.RaceStatus RaceStatus { get { return Singleton<RaceData>.Instance.Status; } }
 

@@ -27,7 +27,7 @@ namespace MIRAVIK
 		/// <summary>
 		/// シーンインデックス.
 		/// </summary>
-		public override int SceneIndex { get { return 1; } }
+		public override int SceneIndex { get { return MIRAVIK.SceneIndex.Menu; } }
 
 		//--------------------------------------------------------------.
 		/// <summary>

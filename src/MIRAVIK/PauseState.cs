@@ -106,7 +106,7 @@ namespace MIRAVIK
             ApplicationManager.Instance.Work.MenuStartState = MenuController.StateId.StageSelect;
             // Scene index 1 is the home scene, as the inline note says. MenuStartState makes the
             // menu open on stage select.
-            Controller.SetNextScene(1/*HomeSceneIndex*/);
+            Controller.SetNextScene(SceneIndex.Menu/*HomeSceneIndex*/);
 
             if (contentController_ != null)
             {
