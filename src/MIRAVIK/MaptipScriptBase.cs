@@ -61,7 +61,7 @@ namespace MIRAVIK
 			Tunnel,
 		}
 
-		public bool IsOpening { get { return RaceController.Instance.CurrentSceneStateId == 0; } }
+		public bool IsOpening { get { return RaceController.Instance.CurrentSceneStateId == (int)RaceController.StateId.Opening; } }
 
 		protected RaceData.RaceStatus RaceStatus { get { return Singleton<RaceData>.Instance.Status; } }
 
@@ -124,8 +124,7 @@ namespace MIRAVIK
 			var param = new NextParam (routeIndex, passedCount);
 			var index = NextMaptipIndex (param);
 			// The pieces in this set are chained one after another along a single route.
-			var maptips = NextMaptipSet_ [index].Maptips;
-			return maptips;
+			return NextMaptipSet_ [index].Maptips;
 		}
 
 		public GameObject GetPlacementData (int passedCount, int instantiateCount)
@@ -146,8 +145,8 @@ namespace MIRAVIK
 		/// </summary>
 		public bool IsSequenceMaptip (int maptipID)
 		{
-			var component = GetComponent<MaptipCommon> ();
-			if (component.ID == maptipID) {
+			var maptipCommon = GetComponent<MaptipCommon> ();
+			if (maptipCommon.ID == maptipID) {
 				return true;
 			}
 			if (SameMaptipList_ != null) {
@@ -179,10 +178,10 @@ namespace MIRAVIK
 			}
 			// Step goals come only once the last listed goal is passed.
 			var goalArray = stageData.GoalMilageArray;
-			var goalheremileage = stageManager.LastGoalMilage + stageData.GoalMilageStep;
+			var stepGoalMileage = stageManager.LastGoalMilage + stageData.GoalMilageStep;
 			if ((goalArray.Length == 0 || goalArray [goalArray.Length - 1] <= stageManager.LastGoalMilage)
-				&& stageManager.LastGoalMilage < goalheremileage && raceStatus.Mileage > goalheremileage) {
-				stageManager.LastGoalMilage = goalheremileage;
+				&& stageManager.LastGoalMilage < stepGoalMileage && raceStatus.Mileage > stepGoalMileage) {
+				stageManager.LastGoalMilage = stepGoalMileage;
 				return true;
 			}
 			return false;
