@@ -87,12 +87,12 @@ namespace MIRAVIK
 		{
 			base.Awake();
 			masterController_ = SingletonMonoBehaviour<ApplicationManager>.Instance.CharacterMasterObject.GetComponent<MasterController>();
-			MasterTableObject instance = SingletonMonoBehaviour<MasterTableObject>.Instance;
+			MasterTableObject masterTable = SingletonMonoBehaviour<MasterTableObject>.Instance;
 			stageButtonDataList_ = new StageButtonData[3]
 			{
 				new StageButtonData
 				{
-					OpenRank = instance.StageOpenData.OpenRankLittleRed,
+					OpenRank = masterTable.StageOpenData.OpenRankLittleRed,
 					Button = toLittleRedRaceSceneButton_,
 					OpenRankText = textOpenRankLittleRed_,
 					HighScoreText = highScoreLittleRed_,
@@ -100,7 +100,7 @@ namespace MIRAVIK
 				},
 				new StageButtonData
 				{
-					OpenRank = instance.StageOpenData.OpenRankAlice,
+					OpenRank = masterTable.StageOpenData.OpenRankAlice,
 					Button = toAliceRaceSceneButton_,
 					OpenRankText = textOpenRankAlice_,
 					HighScoreText = highScoreAlice_,
@@ -108,7 +108,7 @@ namespace MIRAVIK
 				},
 				new StageButtonData
 				{
-					OpenRank = instance.StageOpenData.OpenRankHandG,
+					OpenRank = masterTable.StageOpenData.OpenRankHandG,
 					Button = toHanselAndGretelRaceSceneButton_,
 					OpenRankText = textOpenRankHandG_,
 					HighScoreText = highScoreHanselAndGratel_,
@@ -124,14 +124,14 @@ namespace MIRAVIK
 		public void OnEnable()
 		{
 			masterController_.InitializedStageSelect(ballPosition, ballRotate, littleRedRotate);
-			ApplicationManager instance = SingletonMonoBehaviour<ApplicationManager>.Instance;
-			ApplicationData appData = instance.AppData;
-			MasterTableObject instance2 = SingletonMonoBehaviour<MasterTableObject>.Instance;
-			LittleRedRankData rankData = instance2.LittleRed.GetRankData(appData.ExperiencePoint);
-			bool flag = instance2.LittleRed.IsRankMax(appData.ExperiencePoint);
+			ApplicationManager appManager = SingletonMonoBehaviour<ApplicationManager>.Instance;
+			ApplicationData appData = appManager.AppData;
+			MasterTableObject masterTable = SingletonMonoBehaviour<MasterTableObject>.Instance;
+			LittleRedRankData rankData = masterTable.LittleRed.GetRankData(appData.ExperiencePoint);
+			bool isRankMax = masterTable.LittleRed.IsRankMax(appData.ExperiencePoint);
 			// At maximum rank the remaining distance is not computed and a dashed placeholder is
 			// shown.
-			if (flag)
+			if (isRankMax)
 			{
 				textRankNum_.text = "MAX";
 				textNextExp_.text = "---------m";
@@ -145,20 +145,20 @@ namespace MIRAVIK
 			}
 			// ScoreBonus is a fraction; 0.15 is shown as "スコア15%UP".
 			textRankEffect_.text = string.Format(formatRankEffect_, (int)Mathf.Round(rankData.ScoreBonus * 100f));
-			int num = 0;
-			while (num < 3)
+			int stageIndex = 0;
+			while (stageIndex < stageButtonDataList_.Length)
 			{
-				StageButtonData stageButtonData = stageButtonDataList_[num];
+				StageButtonData stageButtonData = stageButtonDataList_[stageIndex];
 				int openRank = stageButtonData.OpenRank;
 				// A stage opens when the player's rank reaches its open rank; the lock label is
 				// shown only while it is closed.
-				bool flag2 = rankData.Rank >= openRank;
-				ButtonEnable(stageButtonData.Button, flag2);
-				stageButtonData.OpenRankText.gameObject.SetActive(!flag2);
-				if (flag2)
+				bool isOpen = rankData.Rank >= openRank;
+				ButtonEnable(stageButtonData.Button, isOpen);
+				stageButtonData.OpenRankText.gameObject.SetActive(!isOpen);
+				if (isOpen)
 				{
-					int highScore = instance.AppData.GetHighScore((StageType)num);
-					stageButtonData.HighScoreText.text = string.Format("{0:#,0}", highScore);
+					int highScore = appManager.AppData.GetHighScore((StageType)stageIndex);
+					stageButtonData.HighScoreText.text = string.Format(formatHighScore_, highScore);
 					// The popup for a newly opened stage is created only if no review has been
 					// selected and this index is not yet marked read, and the data is saved at
 					// once.
@@ -173,7 +173,7 @@ namespace MIRAVIK
 					stageButtonData.HighScoreText.text = string.Empty;
 					stageButtonData.OpenRankText.text = $"ランク{openRank}で解放";
 				}
-				num++;
+				stageIndex++;
 			}
 		}
 
@@ -183,7 +183,7 @@ namespace MIRAVIK
 		/// </summary>
 		public void OnDisable()
 		{
-			if ((bool)masterController_)
+			if (masterController_)
 			{
 				masterController_.InitializedLocate(Vector3.zero, Vector3.forward);
 			}
@@ -195,13 +195,13 @@ namespace MIRAVIK
 		/// </summary>
 		private void ButtonEnable(Button button, bool enable)
 		{
-			if ((bool)button)
+			if (button)
 			{
 				button.interactable = enable;
-				ToggleSprite component = button.GetComponent<ToggleSprite>();
-				if ((bool)component)
+				ToggleSprite toggleSprite = button.GetComponent<ToggleSprite>();
+				if (toggleSprite)
 				{
-					button.image.sprite = component.GetSprite(enable);
+					button.image.sprite = toggleSprite.GetSprite(enable);
 				}
 			}
 		}
