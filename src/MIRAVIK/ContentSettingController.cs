@@ -100,15 +100,15 @@ namespace MIRAVIK
 		/// </summary>
 		private void UpdateButtonSignInOut()
 		{
-			ToggleSprite component = ButtonSignInOut.GetComponent<ToggleSprite>();
-			SocialManager instance = SingletonMonoBehaviour<SocialManager>.Instance;
-			if (instance.IsSignin)
+			ToggleSprite toggleSprite = ButtonSignInOut.GetComponent<ToggleSprite>();
+			SocialManager socialManager = SingletonMonoBehaviour<SocialManager>.Instance;
+			if (socialManager.IsSignin)
 			{
-				ButtonSignInOut.image.sprite = component.GetSprite(true);
+				ButtonSignInOut.image.sprite = toggleSprite.GetSprite(true);
 			}
 			else
 			{
-				ButtonSignInOut.image.sprite = component.GetSprite(false);
+				ButtonSignInOut.image.sprite = toggleSprite.GetSprite(false);
 			}
 		}
 
@@ -119,15 +119,15 @@ namespace MIRAVIK
 		public void OnClickSignInOut()
 		{
 			AudioManager.PlaySe(AudioIndex.Se.Decision);
-			SocialManager instance = SingletonMonoBehaviour<SocialManager>.Instance;
-			if (instance.IsSignin)
+			SocialManager socialManager = SingletonMonoBehaviour<SocialManager>.Instance;
+			if (socialManager.IsSignin)
 			{
-				instance.SignOut(UpdateButtonSignInOut);
+				socialManager.SignOut(UpdateButtonSignInOut);
 			}
 			else
 			{
 				// The result flag is ignored; the button is redrawn from IsSignin either way.
-				instance.SignIn(delegate(bool ret)
+				socialManager.SignIn(delegate(bool success)
 				{
 					UpdateButtonSignInOut();
 				});

@@ -39,15 +39,15 @@ namespace MIRAVIK
 		/// </summary>
 		private void UpdateSocialButton()
 		{
-			SocialManager instance = SingletonMonoBehaviour<SocialManager>.Instance;
+			SocialManager socialManager = SingletonMonoBehaviour<SocialManager>.Instance;
 			if (isSocialButtonActive_)
 			{
-				if (!instance.IsSignin)
+				if (!socialManager.IsSignin)
 				{
 					SetActiveSocialButton(false);
 				}
 			}
-			else if (instance.IsSignin)
+			else if (socialManager.IsSignin)
 			{
 				SetActiveSocialButton(true);
 			}
