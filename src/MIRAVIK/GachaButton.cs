@@ -279,15 +279,15 @@ namespace MIRAVIK
                     doOverlap = false;
 
                     // The integer overload includes max.
-                    int buf = ApplicationManager.Random.Range(min, max);
+                    int candidate = ApplicationManager.Random.Range(min, max);
 
-                    int districtDisplace = Mathf.Abs(buf - (int)gachaStops_[i - 1]);
+                    int stepDisplace = Mathf.Abs(candidate - (int)gachaStops_[i - 1]);
 
                     for (int j = 0; j < i; j++)
                     {
                         // Rejects the target id, any earlier stop, and any jump larger than the
                         // remaining budget; retries until a candidate passes.
-                        if (buf == gachaBallId || gachaStops_[j] == buf || lastDisplace < districtDisplace)
+                        if (candidate == gachaBallId || gachaStops_[j] == candidate || lastDisplace < stepDisplace)
                         {
                             doOverlap = true;
                             break;
@@ -296,8 +296,8 @@ namespace MIRAVIK
                     
                     if (doOverlap == false)
                     {
-                        gachaStops_[i] = buf;
-                        lastDisplace -= districtDisplace;
+                        gachaStops_[i] = candidate;
+                        lastDisplace -= stepDisplace;
                     }
 
                 } while (doOverlap);
@@ -369,7 +369,7 @@ namespace MIRAVIK
         private int GetRateData()
         {
             int index = 0;
-            bool locked = false;
+            bool allUnlocked = false;
 
             // Rows whose balls are all unlocked are added to unlockedList and excluded, then the
             // draw repeats over the remaining weights.
@@ -382,8 +382,8 @@ namespace MIRAVIK
                     return -1;
                 }
 
-                locked = CheckRateDataUnlock(index);
-                if (locked)
+                allUnlocked = CheckRateDataUnlock(index);
+                if (allUnlocked)
                 {
                     unlockedList.Add(index);
                 }
@@ -403,19 +403,19 @@ namespace MIRAVIK
         /// <returns></returns>
         private bool CheckRateDataUnlock(int index)
         {
-            bool locked = true;
+            bool allUnlocked = true;
 
             List<int> idList = SingletonMonoBehaviour<MasterTableObject>.Instance.Gacha.LotteryBallIdList[index].IdList;
             for (int i = 0; i < idList.Count; i++)
             {
                 if (!SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.Balls[CalculateIndex(idList[i])].Unlocked)
                 {
-                    locked = false;
+                    allUnlocked = false;
                     break;
                 }
             }
 
-            return locked;
+            return allUnlocked;
         }
 
         /// <summary>
@@ -474,13 +474,13 @@ namespace MIRAVIK
         /// <returns></returns>
         private int CalculateIndex(int id)
         {
-            var myList = SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.Balls;
+            var balls = SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.Balls;
 
             // An unknown id falls back to index 0 rather than failing.
             int index = 0;
-            for (int i = 0; i < myList.Count; i++)
+            for (int i = 0; i < balls.Count; i++)
             {
-                if (myList[i].Id == id)
+                if (balls[i].Id == id)
                 {
                     index = i;
                     break;
