@@ -6,7 +6,7 @@ namespace MIRAVIK
 	public class GimmickCoin : MonoBehaviour, UpdateAggregator.IUpdater 
 	{
 		private State<CoinState> state_ = new State<CoinState>();
-		private GameObject caracter_;
+		private GameObject character_;
 		
 		[SerializeField]
 		private int coinAmount_ = 1;
@@ -44,7 +44,7 @@ namespace MIRAVIK
 
 			if(MasterController.IsPullItemCollider(other))
 			{
-				caracter_ = other.gameObject;
+				character_ = other.gameObject;
 				state_.SetState(CoinState.Move);
 				return;
 			}
@@ -69,7 +69,7 @@ namespace MIRAVIK
 		{
 			// Steps a fixed distance per frame with no snap, so it can jitter around the target
 			// until the ball trigger fires.
-			transform.position += (caracter_.transform.position - transform.position).normalized * pullItemSpeed_ * TimeManager.DeltaTime;
+			transform.position += (character_.transform.position - transform.position).normalized * pullItemSpeed_ * TimeManager.DeltaTime;
 		}
 
 		public void AggregatedUpdate()
