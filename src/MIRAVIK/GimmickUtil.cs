@@ -14,20 +14,20 @@ namespace MIRAVIK {
 		/// <param name="p2">方向を決める２つ目の制御点.</param>
 		/// <param name="p3">終了点.</param>
 		public static Vector3 CalculateBezierPoint( float t, Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3 ) {
-			// This is the cubic Bernstein form, where a is 1-t, c is a², d is a³, b is t² and e is
+			// This is the cubic Bernstein form, where u is 1-t, uu is u², uuu is u³, tt is t² and ttt is
 			// t³. At t 0.5 the weights are 0.125, 0.375, 0.375 and 0.125.
-			float a = 1.0f - t;
-			float b = t * t;
-			float c = a * a;
-			float d = c * a;
-			float e = b * t;
+			float u = 1.0f - t;
+			float tt = t * t;
+			float uu = u * u;
+			float uuu = uu * u;
+			float ttt = tt * t;
 
 			Vector3 p;
 
-			p = d * p0;
-			p += 3.0f * c * t * p1;
-			p += 3.0f * a * b * p2;
-			p += e * p3;
+			p = uuu * p0;
+			p += 3.0f * uu * t * p1;
+			p += 3.0f * u * tt * p2;
+			p += ttt * p3;
 
 			return p;
 		}
@@ -39,16 +39,15 @@ namespace MIRAVIK {
 		/// <param name="t">0～1の値</param>
 		public static Vector3 calcHermiteCurvePoints( Vector3 p1, Vector3 v1, Vector3 p2, Vector3 v2, float t ) {
 			Vector3 point;
-			// Here ttt holds t² and tttt holds t³, so h1..h4 are the cubic Hermite basis. t 0
+			// Here tt holds t² and ttt holds t³, so h1..h4 are the cubic Hermite basis. t 0
 			// returns p1 and t 1 returns p2.
-			float tt = t;
-			float ttt = tt * tt;
-			float tttt = ttt * tt;
+			float tt = t * t;
+			float ttt = tt * t;
 			
-			float h1 = 2.0f * tttt - 3.0f * ttt + 1.0f;
-			float h2 = tttt - 2.0f * ttt + tt;
-			float h3 = -2.0f * tttt + 3.0f * ttt;
-			float h4 = tttt - ttt;
+			float h1 = 2.0f * ttt - 3.0f * tt + 1.0f;
+			float h2 = ttt - 2.0f * tt + t;
+			float h3 = -2.0f * ttt + 3.0f * tt;
+			float h4 = ttt - tt;
 
 			point = p1 * h1;
 			point += v1 * h2;
