@@ -280,10 +280,10 @@ namespace MIRAVIK
             ApplicationData data = app.AppData;
 
             int nowScore = Singleton<RaceData>.Instance.Status.Score;
-            int availableScore = data.GetHighScore(work.SelectedStageType);
+            int highScore = data.GetHighScore(work.SelectedStageType);
             // For example, a high score of 1200 and a score of 900 give 300. A score of 1300 gives
             // -100, which counts as a new record.
-            int scorediff = availableScore - nowScore;
+            int scorediff = highScore - nowScore;
 
             return scorediff;
         }
