@@ -50,8 +50,7 @@ namespace MIRAVIK
 		/// </summary>
 		public void FadeOut()
 		{
-			BoxCollider boxCollider = GetComponent<BoxCollider>();
-			boxCollider.enabled = false;
+			GetComponent<BoxCollider>().enabled = false;
 			state_ = MistState.FadeOut;
 		}
 	

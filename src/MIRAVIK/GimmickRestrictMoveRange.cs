@@ -14,18 +14,16 @@ namespace MIRAVIK
 		{
 			if(MasterController.IsBallCollider(other))
 			{
-				RaceController c = RaceController.Instance;
-				c.MasterController.SetMoveHalfOffset(halfRange_);
+				RaceController.Instance.MasterController.SetMoveHalfOffset(halfRange_);
 			}
 		}
 		public void OnTriggerExit(Collider other)
 		{
 			if(MasterController.IsBallCollider(other))
 			{
-				RaceController c = RaceController.Instance;
-				c.MasterController.ResetMoveHalfOffset();
+				RaceController.Instance.MasterController.ResetMoveHalfOffset();
 				// Turns itself off on exit, so it only works once.
-				base.gameObject.SetActive(false);
+				gameObject.SetActive(false);
 			}
 		}
 	}

@@ -337,8 +337,7 @@ namespace MIRAVIK {
 
 			// rate 0 gives shadowScaleMin_ and rate 1 gives shadowScaleMax_. Values outside that
 			// range are clamped by Vector3.Lerp.
-			var scale = Vector3.Lerp(shadowScaleMin_, shadowScaleMax_, rate);
-			shadowTransform_.localScale = scale;
+			shadowTransform_.localScale = Vector3.Lerp(shadowScaleMin_, shadowScaleMax_, rate);
 		}
 
 		// 影を削除

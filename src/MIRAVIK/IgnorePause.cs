@@ -16,8 +16,7 @@ namespace MIRAVIK
                 return false;
             }
 
-            var id = component.GetInstanceID();
-            return Evaluate(id);
+            return Evaluate(component.GetInstanceID());
         }
     }
 }
