@@ -22,10 +22,10 @@ public class CharacterPause : PauseTarget
         if (particle_ != null)
             particle_.Pause();
 
-        var mastCont = GetComponentInChildren<MasterController>();
-        if (mastCont != null)
+        var masterController = GetComponentInChildren<MasterController>();
+        if (masterController != null)
         {
-            mastCont.Pause();
+            masterController.Pause();
         }
     }
         
@@ -39,10 +39,10 @@ public class CharacterPause : PauseTarget
             particle_ = null;
         }
 
-        var mastCont = GetComponentInChildren<MasterController>();
-        if (mastCont != null)
+        var masterController = GetComponentInChildren<MasterController>();
+        if (masterController != null)
         {
-            mastCont.Resume();
+            masterController.Resume();
         }
     }
 }

@@ -545,9 +545,9 @@ namespace MIRAVIK
 			// Assumes a child named "Particles"; without it this throws. An old effect with the
 			// same name is detached before Destroy so that a later FindChild in this frame does
 			// not return it.
-			GameObject base_ = transform.FindChild("Particles").gameObject;
+			GameObject particlesRoot = transform.FindChild("Particles").gameObject;
 
-			Transform current = base_.transform.FindChild(attachName);
+			Transform current = particlesRoot.transform.FindChild(attachName);
 			if (current != null)
 			{
 				// Destroy takes effect at the end of the frame, so the child is unparented first.
@@ -556,7 +556,7 @@ namespace MIRAVIK
 			}
 
 			effect.name = attachName;
-			effect.transform.parent = base_.transform;
+			effect.transform.parent = particlesRoot.transform;
 			effect.transform.localPosition = Vector3.zero;
 			effect.transform.localRotation = Quaternion.identity;
 			effect.transform.localScale = Vector3.one;

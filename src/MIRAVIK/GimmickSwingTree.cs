@@ -23,11 +23,11 @@ namespace MIRAVIK {
 			// GetComponentInParent also searches this object, but a layout must exist somewhere
 			// above or Start throws.
 			foreach( var param in layout.param ) {
-				var go = Instantiate( param.apple );
+				var apple = Instantiate( param.apple );
 				// Local transform values are kept under apple_, and the offset then shifts the
 				// apple in world space.
-				go.transform.SetParent( apple_.transform, false );
-				go.transform.position += param.offset;
+				apple.transform.SetParent( apple_.transform, false );
+				apple.transform.position += param.offset;
 			}
 		}
 

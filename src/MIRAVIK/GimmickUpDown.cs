@@ -272,8 +272,8 @@ namespace MIRAVIK {
 				if( transform.position.y < 0.1f ) {
 					transform.position = new Vector3( transform.position.x, 0.1f, transform.position.z );
 					// アニメーション終了チェック
-					var _checkState = animator_.GetCurrentAnimatorStateInfo( 0 );
-					if( _checkState.normalizedTime >= 1.0f ) {
+					var fallState = animator_.GetCurrentAnimatorStateInfo( 0 );
+					if( fallState.normalizedTime >= 1.0f ) {
 						animator_.Play( "gimmick_bound" );
 						state_.SetState( MoveState.Bound );
 					}
