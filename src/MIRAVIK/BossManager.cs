@@ -196,7 +196,7 @@ namespace MIRAVIK
 			{
 				return;
 			}
-			SendMessageManager.Instance.SendMessage(this, "OnGimmickAttack", (object)bossRoot_);
+			SendMessageManager.Instance.SendMessage(this, "OnGimmickAttack", bossRoot_);
 		}
 
 		/// <summary>
