@@ -272,8 +272,8 @@ namespace MIRAVIK {
 				if( transform.position.y < 0.1f ) {
 					transform.position = new Vector3( transform.position.x, 0.1f, transform.position.z );
 					// アニメーション終了チェック
-					var _checkState = animator_.GetCurrentAnimatorStateInfo( 0 );
-					if( _checkState.normalizedTime >= 1.0f ) {
+					var fallState = animator_.GetCurrentAnimatorStateInfo( 0 );
+					if( fallState.normalizedTime >= 1.0f ) {
 						animator_.Play( "gimmick_bound" );
 						state_.SetState( MoveState.Bound );
 					}
@@ -337,8 +337,7 @@ namespace MIRAVIK {
 
 			// rate 0 gives shadowScaleMin_ and rate 1 gives shadowScaleMax_. Values outside that
 			// range are clamped by Vector3.Lerp.
-			var scale = Vector3.Lerp(shadowScaleMin_, shadowScaleMax_, rate);
-			shadowTransform_.localScale = scale;
+			shadowTransform_.localScale = Vector3.Lerp(shadowScaleMin_, shadowScaleMax_, rate);
 		}
 
 		// 影を削除
