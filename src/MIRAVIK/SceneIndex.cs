@@ -26,13 +26,13 @@ namespace MIRAVIK
         /// </summary>
         public static string GetName(int sceneIndex)
         {
-            var source = String.Empty;
+            var name = String.Empty;
             if ((0 <= sceneIndex) && (sceneIndex < Names.Length))
             {
-                source = Names[sceneIndex];
+                name = Names[sceneIndex];
             }
 
-            return source;
+            return name;
         }
     }
 }

@@ -176,21 +176,21 @@ namespace MIRAVIK
 
             for (int i = 0; i < parts_.Length; i++)
             {
-                Part buf = parts_[i];
+                Part part = parts_[i];
                 Vector3 pos = origin_;
                 // Positions are truncated to whole units to avoid seams between copies.
-                pos.x = (int)(pos.x + buf.OffsetX);
+                pos.x = (int)(pos.x + part.OffsetX);
 
                 int pageMoveCount = CheckBgRangeOut(pos);
                 if (pageMoveCount != 0)
                 {
                     // Moves the copy by the width of all three, e.g. 3 * 1080 = 3240 for a
                     // 1080-wide image.
-                    buf.OffsetX += width_ * pageMoveCount * parts_.Length;
-                    pos.x = (int)(origin_.x + buf.OffsetX);
+                    part.OffsetX += width_ * pageMoveCount * parts_.Length;
+                    pos.x = (int)(origin_.x + part.OffsetX);
                 }
 
-                buf.Bg.transform.localPosition = pos;
+                part.Bg.transform.localPosition = pos;
             }
         }
 

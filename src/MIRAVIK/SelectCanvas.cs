@@ -390,26 +390,26 @@ namespace MIRAVIK
 				// ガチャ移動
 				case MoveState.GachaMove:
 				{
-					float temp = gachaTime_;
+					float previousTime = gachaTime_;
 					gachaTime_ += (TimeManager.DeltaTime / gachaMoveTimes_[gachaMoveIndex_] );
 					gachaMovement_ -= ( TimeManager.DeltaTime / gachaMoveTimes_[gachaMoveIndex_] );
 					// Each segment runs from gachaStops_[i] to gachaStops_[i+1], eased by a
 					// quarter sine wave; the per-frame step is distance times the change in the
 					// sine.
 					float distance = gachaStops_[gachaMoveIndex_+1] - gachaStops_[gachaMoveIndex_];
-					float sa1 = Mathf.Sin( ( Mathf.PI / 2 ) * gachaTime_ );
-					float sa2 = Mathf.Sin( ( Mathf.PI / 2 ) * temp );
+					float sineNow = Mathf.Sin( ( Mathf.PI / 2 ) * gachaTime_ );
+					float sinePrevious = Mathf.Sin( ( Mathf.PI / 2 ) * previousTime );
 					// On overshoot only the remainder up to sin = 1 is applied, so the segment's
 					// whole distance is covered exactly before moving to the next index.
 					if ( gachaTime_ > 1.0f )
 					{
-						UpdateMovement( distance * (sa2 - 1.0f));
+						UpdateMovement( distance * (sinePrevious - 1.0f));
 						gachaTime_ = 0f;
 						gachaMoveIndex_++;
 					}
 					else
 					{
-						UpdateMovement( distance * (sa2 - sa1));
+						UpdateMovement( distance * (sinePrevious - sineNow));
 					}
 
 					// 最後まで到達したら、停止演出状態

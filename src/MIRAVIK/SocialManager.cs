@@ -400,7 +400,7 @@ namespace MIRAVIK
                 bool isWait = true;
 
                 // Leaderboardへの送信
-                Manager.ReportScore(key_, score_, (ret) => { isWait = false; });
+                Manager.ReportScore(key_, score_, (isSuccess) => { isWait = false; });
                 // Waits for the queued report's callback; the callback also runs on failure, so
                 // this wait always ends.
                 while (isWait)
@@ -438,13 +438,13 @@ namespace MIRAVIK
 
                 // ローカルで取得済みになっている
                 // 実績を一式保持する
-                Manager.LoadAchievement((ret) =>
+                Manager.LoadAchievement((loaded) =>
                 {
                     // A null result (signed out) leaves the list empty, so every locally met
                     // record counts as not done remotely.
-                    if (null != ret)
+                    if (null != loaded)
                     {
-                        foreach (var value in ret)
+                        foreach (var value in loaded)
                         {
                             if ((null != value) && value.completed)
                             {
@@ -498,7 +498,7 @@ namespace MIRAVIK
 
                     if (0 < targetRecords.Count)
                     {
-                        int num = targetRecords.Count;
+                        int pendingReports = targetRecords.Count;
 
                         foreach (var record in targetRecords)
                         {
@@ -508,7 +508,7 @@ namespace MIRAVIK
                             {
                                 // Counted down on failure too, so the wait below ends even when
                                 // reports fail.
-                                System.Threading.Interlocked.Decrement(ref num);
+                                System.Threading.Interlocked.Decrement(ref pendingReports);
 
                                 // リワードがあればだす
                                 if (isSuccess)
@@ -526,7 +526,7 @@ namespace MIRAVIK
 
                         // Holds the task until every callback has run, so the next task cannot
                         // read achievements while these reports are in flight.
-                        while(0 < num)
+                        while(0 < pendingReports)
                         {
                             yield return null;
                         }

@@ -46,8 +46,8 @@ namespace MIRAVIK
 			{
 				return;
 			}
-			var s = timeSlotDataArray_[index];
-			OnChangeTimeSlot(s.TimeSlot,s.FadeOutTime,s.FadeInTime);
+			var data = timeSlotDataArray_[index];
+			OnChangeTimeSlot(data.TimeSlot,data.FadeOutTime,data.FadeInTime);
 		}
 
 		/// <summary>
@@ -62,9 +62,9 @@ namespace MIRAVIK
 				timeSlotIndex = 0;
 			}
 			
-			var a = GetComponent<Animator>();
+			var animator = GetComponent<Animator>();
 
-			a.Play(this.timeSlotAnimeName[timeSlotIndex]);
+			animator.Play(this.timeSlotAnimeName[timeSlotIndex]);
 
 			if(timeSlotDataArray_ != null)
 			{

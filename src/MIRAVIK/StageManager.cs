@@ -151,13 +151,13 @@ namespace MIRAVIK
 		{
 			if(this.skyboxColorAnimation_ != null)
 			{
-				var a = this.skyboxColorAnimation_.GetComponentInChildren<Animator>();
-				a.speed = 0;
+				var animator = this.skyboxColorAnimation_.GetComponentInChildren<Animator>();
+				animator.speed = 0;
 			}
 			if(this.maptipColorAnimation_ != null)
 			{
-				var a = this.maptipColorAnimation_.GetComponentInChildren<Animator>();
-				a.speed = 0;
+				var animator = this.maptipColorAnimation_.GetComponentInChildren<Animator>();
+				animator.speed = 0;
 			}
 		}
 
@@ -165,13 +165,13 @@ namespace MIRAVIK
 		{
 			if(this.skyboxColorAnimation_ != null)
 			{
-				var a = this.skyboxColorAnimation_.GetComponentInChildren<Animator>();
-				a.speed = 1;
+				var animator = this.skyboxColorAnimation_.GetComponentInChildren<Animator>();
+				animator.speed = 1;
 			}
 			if(this.maptipColorAnimation_ != null)
 			{
-				var a = this.maptipColorAnimation_.GetComponentInChildren<Animator>();
-				a.speed = 1;
+				var animator = this.maptipColorAnimation_.GetComponentInChildren<Animator>();
+				animator.speed = 1;
 			}
 		}
 
@@ -226,8 +226,8 @@ namespace MIRAVIK
 			}
 			if (background_ != null && stageData_.Background != null)
 			{
-				var select = GameObject.Instantiate(stageData_.Background);
-				select.transform.SetParent(background_.transform);
+				var background = GameObject.Instantiate(stageData_.Background);
+				background.transform.SetParent(background_.transform);
 			}
 		}
 
@@ -237,13 +237,13 @@ namespace MIRAVIK
 			{
 				var copy = GameObject.Instantiate(stageData_.SkyboxColorAnimation.gameObject);
 				copy.transform.SetParent(this.gameObject.transform);
-				var t = copy.GetComponent < StageColorAnimation >();
+				var colorAnimation = copy.GetComponent < StageColorAnimation >();
 				// Each frame the animated colour is pushed into the skybox's _Tint property.
-				t.OnLateUpdate += (StageColorAnimation o) =>
+				colorAnimation.OnLateUpdate += (StageColorAnimation o) =>
 				{
 					RenderSettings.skybox.SetColor(this.skyboxColorPropertyID_ , o.Color);
 				};
-				t.OnChangeTimeSlot += (timeSlot , fadeOutSec , fadeInSec) =>
+				colorAnimation.OnChangeTimeSlot += (timeSlot , fadeOutSec , fadeInSec) =>
 				{
 					RaceController.Instance.RaceEventRaceiver.ChangeTimeSlot(timeSlot , fadeOutSec , fadeInSec);
 				};
@@ -253,13 +253,13 @@ namespace MIRAVIK
 			{
 				var copy = GameObject.Instantiate(stageData_.MaptipColorAnimation.gameObject);
 				copy.transform.SetParent(this.gameObject.transform);
-				var t = copy.GetComponent < StageColorAnimation >();
-				t.OnLateUpdate += (StageColorAnimation o) =>
+				var colorAnimation = copy.GetComponent < StageColorAnimation >();
+				colorAnimation.OnLateUpdate += (StageColorAnimation o) =>
 				{
 					RenderSettings.ambientLight = o.Color;
 					OnChangeTimeSlotColor(o.Color);
 				};
-				t.OnChangeTimeSlot += (timeSlot , fadeOutSec , fadeInSec) =>
+				colorAnimation.OnChangeTimeSlot += (timeSlot , fadeOutSec , fadeInSec) =>
 				{
 					RaceController.Instance.RaceEventRaceiver.ChangeTimeSlot(timeSlot , fadeOutSec , fadeInSec);
 				};
@@ -284,13 +284,13 @@ namespace MIRAVIK
 		void CreateMaptipTable ()
 		{
 			maptipTable_.Clear();
-			foreach (var bark in stageData_.Maptips)
+			foreach (var maptip in stageData_.Maptips)
 			{
 				// The templates are deactivated so only spawned copies appear; copies start
 				// inactive too.
-				bark.gameObject.SetActive(false);
+				maptip.gameObject.SetActive(false);
 				// Add throws if two pieces share an ID.
-				maptipTable_.Add(bark.ID , new MaptipTableRecord(bark, 0));
+				maptipTable_.Add(maptip.ID , new MaptipTableRecord(maptip, 0));
 			}
 		}
 
@@ -387,13 +387,13 @@ namespace MIRAVIK
 			maptipTable_[id].InstantiateCount++;
 			copy.SetActive(false);
 			copy.transform.SetParent(stageRoot_.transform);
-			var s = copy.GetComponent < MaptipScriptBase >();
+			var copyScript = copy.GetComponent < MaptipScriptBase >();
 			// Counts consecutive repeats: the count is 1 for a new run, or the previous piece's
 			// count plus one.
-			s.SequenceCount = 1;
-			if (backMaptip != null && s.IsSequenceMaptip(backMaptip.ID))
+			copyScript.SequenceCount = 1;
+			if (backMaptip != null && copyScript.IsSequenceMaptip(backMaptip.ID))
 			{
-				s.SequenceCount = backMaptip.GetComponent < MaptipScriptBase >().SequenceCount + 1;
+				copyScript.SequenceCount = backMaptip.GetComponent < MaptipScriptBase >().SequenceCount + 1;
 			}
 			node.Instance = copy.GetComponent < MaptipCommon>();
 			node.Instance.ConnectedNode = connectNode;
@@ -455,11 +455,11 @@ namespace MIRAVIK
 					// from the end of the chain.
 					if (maptips.Length < depth)
 					{
-						var _parent = node.Child[routeIndex];
-						for (; _parent.Child.Count != 0; _parent = _parent.Child[0])
+						var chainEnd = node.Child[routeIndex];
+						for (; chainEnd.Child.Count != 0; chainEnd = chainEnd.Child[0])
 						{
 						}
-						ReserveNextMaptip(_parent , depth - maptips.Length + 1);
+						ReserveNextMaptip(chainEnd , depth - maptips.Length + 1);
 					}
 					routeIndex++;
 				}
