@@ -113,13 +113,13 @@ namespace MIRAVIK
 			}
 		}	// タッチ情報
 
-		public Vector2 InputPosition { get { return inputPesition_; } set { inputPesition_ = value; } }	// タッチ開始地点
+		public Vector2 InputPosition { get { return inputPosition_; } set { inputPosition_ = value; } }	// タッチ開始地点
 
 		private bool previewTouch_;	// 前フレームでタッチされていたかどうか
 
 		private Vector2 inputMovement_ = Vector2.zero;		// タッチ情報
 		private Vector2 inputTotalMovement_ = Vector2.zero;		// タッチしてから動かした距離
-		private Vector2 inputPesition_ = Vector2.zero; // タッチ開始地点
+		private Vector2 inputPosition_ = Vector2.zero; // タッチ開始地点
 
 		public float MovementMagnification { get{ return movementMagnification_; } }
 
@@ -540,7 +540,7 @@ namespace MIRAVIK
 		//=------------------------------------------------------
 		private void TouchSkin()
 		{
-			int number = GetTouchSkin (inputPesition_);	// スキンの番号
+			int number = GetTouchSkin (inputPosition_);	// スキンの番号
 
 			int id = -1;
 

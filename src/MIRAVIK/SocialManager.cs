@@ -380,14 +380,14 @@ namespace MIRAVIK
                 }
 
                 score_ = score;
-                updateEnumrator_ = OnUpdate();
+                updateEnumerator_ = OnUpdate();
             }
 
             public override bool Update()
             {
                 // Finished when the enumerator has no more steps. Each call runs one step, so the
                 // task takes at least one frame per yield.
-                return !updateEnumrator_.MoveNext();
+                return !updateEnumerator_.MoveNext();
             }
 
             private System.Collections.IEnumerator OnUpdate()
@@ -411,19 +411,19 @@ namespace MIRAVIK
 
             private long score_;
             private string key_ = string.Empty;
-            private System.Collections.IEnumerator updateEnumrator_;
+            private System.Collections.IEnumerator updateEnumerator_;
         }
 
         private class UpdateAchievementTask : TaskBase
         {
             public UpdateAchievementTask(SocialManager manager) : base(manager)
             {
-                updateEnumrator_ = OnUpdate();
+                updateEnumerator_ = OnUpdate();
             }
 
             public override bool Update()
             {
-                return !updateEnumrator_.MoveNext();
+                return !updateEnumerator_.MoveNext();
             }
 
             /// <summary>
@@ -534,7 +534,7 @@ namespace MIRAVIK
                 }
             }
 
-            private System.Collections.IEnumerator updateEnumrator_;
+            private System.Collections.IEnumerator updateEnumerator_;
         }
 
         private void PlatformActivate()

@@ -105,7 +105,7 @@ namespace MIRAVIK
 		{
 			DestroyColorAnimation();
 
-			CleanDeleteQuele();
+			CleanDeleteQueue();
 			DestroyMaptipNode(first_);
 			first_ = null;
 
@@ -313,7 +313,7 @@ namespace MIRAVIK
 
 		void UpdateMaptip ()
 		{
-			CleanDeleteQuele();
+			CleanDeleteQueue();
 			if (first_ == null)
 			{
 				return;
@@ -349,7 +349,7 @@ namespace MIRAVIK
 			}
 		}
 
-		void CleanDeleteQuele ()
+		void CleanDeleteQueue ()
 		{
 			while (deleteQueue_.Count > 0)
 			{
