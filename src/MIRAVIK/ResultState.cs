@@ -456,7 +456,7 @@ namespace MIRAVIK
 			contentController_.DisableContent();
 			ApplicationManager application = SingletonMonoBehaviour<ApplicationManager>.Instance;
 			application.Work.MenuStartState = MenuController.StateId.StageSelect;
-			Controller.SetNextScene((int)SceneIndex.Menu);
+			Controller.SetNextScene(SceneIndex.Menu);
 		}
 
         /// <summary>

@@ -302,7 +302,7 @@ namespace MIRAVIK
 				return;
 			}
 
-			var startPoint = placementInstance.transform.FindChild("start_point") as Transform; 
+			var startPoint = placementInstance.transform.FindChild("start_point"); 
 			if (startPoint == null)
 			{ 
 				return;
