@@ -766,7 +766,7 @@ namespace MIRAVIK
 				// The scene index is set to 0 only for this request and then restored, so the ball
 				// prefab is loaded under the shared index.
 				int backupSceneIndex = SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex;
-				SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex = 0;	// ボールモデルは共有で
+				SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex = SceneIndex.Root;	// ボールモデルは共有で
 
 				loadBallData_ = SingletonMonoBehaviour<DataManager>.Instance.LoadAsyncResource( Path.CreateBallPrefabPath(tableData.PrefabName) );
 

@@ -83,7 +83,7 @@ namespace MIRAVIK
 		
 		public bool IsNight()
 		{
-			return timeSlotIndex == 2;
+			return timeSlotIndex == (int)TimeSlot.Night;
 		}
 	}
 }

@@ -407,7 +407,7 @@ namespace MIRAVIK
 				placementInstance.SetActive(false);
 				placementInstance.transform.SetParent(node.Instance.transform);
 				placementInstance.transform.localPosition = Vector3.zero;
-				placementInstance.transform.localRotation = new Quaternion(0, 0, 0, 1);
+				placementInstance.transform.localRotation = Quaternion.identity;
 				placementInstance.transform.localScale = Vector3.one;
 				node.PlacementInstance = placementInstance;
 			}

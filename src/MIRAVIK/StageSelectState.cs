@@ -88,7 +88,7 @@ namespace MIRAVIK
 				AudioManager.PlaySe(AudioIndex.Se.Open);
 				// Scene index 2 follows the menu, which is scene 1; the stage type is stored first
 				// so the next scene can read it.
-				SetNextScene(2);
+				SetNextScene(SceneIndex.Race);
 			}
 			else
 			{

@@ -23,7 +23,7 @@ namespace MIRAVIK
             }
 
             // Covers indices 0 through 64; this count must match the number of Se entries.
-            for (int i = 0; i < 65; ++i)
+            for (int i = 0; i < AudioIndex.SeNum; ++i)
             {
                 var seIndex = (AudioIndex.Se)i;
                 var destinationPath = Path.CreateSeFilePath(seIndex);

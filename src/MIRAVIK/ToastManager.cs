@@ -51,7 +51,7 @@ namespace MIRAVIK {
 			if (raceController != null) {
 				// Toasts wait in the queue while a race controller exists and its state id is not
 				// 2; with no race controller they show at once.
-				if (raceController.CurrentSceneStateId != 2) {
+				if (raceController.CurrentSceneStateId != (int)RaceController.StateId.Ingame) {
 					return;
 				}
 			}
