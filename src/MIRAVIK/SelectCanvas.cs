@@ -113,13 +113,13 @@ namespace MIRAVIK
 			}
 		}	// タッチ情報
 
-		public Vector2 InputPosition { get { return inputPesition_; } set { inputPesition_ = value; } }	// タッチ開始地点
+		public Vector2 InputPosition { get { return inputPosition_; } set { inputPosition_ = value; } }	// タッチ開始地点
 
 		private bool previewTouch_;	// 前フレームでタッチされていたかどうか
 
 		private Vector2 inputMovement_ = Vector2.zero;		// タッチ情報
 		private Vector2 inputTotalMovement_ = Vector2.zero;		// タッチしてから動かした距離
-		private Vector2 inputPesition_ = Vector2.zero; // タッチ開始地点
+		private Vector2 inputPosition_ = Vector2.zero; // タッチ開始地点
 
 		public float MovementMagnification { get{ return movementMagnification_; } }
 
@@ -390,26 +390,26 @@ namespace MIRAVIK
 				// ガチャ移動
 				case MoveState.GachaMove:
 				{
-					float temp = gachaTime_;
+					float previousTime = gachaTime_;
 					gachaTime_ += (TimeManager.DeltaTime / gachaMoveTimes_[gachaMoveIndex_] );
 					gachaMovement_ -= ( TimeManager.DeltaTime / gachaMoveTimes_[gachaMoveIndex_] );
 					// Each segment runs from gachaStops_[i] to gachaStops_[i+1], eased by a
 					// quarter sine wave; the per-frame step is distance times the change in the
 					// sine.
 					float distance = gachaStops_[gachaMoveIndex_+1] - gachaStops_[gachaMoveIndex_];
-					float sa1 = Mathf.Sin( ( Mathf.PI / 2 ) * gachaTime_ );
-					float sa2 = Mathf.Sin( ( Mathf.PI / 2 ) * temp );
+					float sineNow = Mathf.Sin( ( Mathf.PI / 2 ) * gachaTime_ );
+					float sinePrevious = Mathf.Sin( ( Mathf.PI / 2 ) * previousTime );
 					// On overshoot only the remainder up to sin = 1 is applied, so the segment's
 					// whole distance is covered exactly before moving to the next index.
 					if ( gachaTime_ > 1.0f )
 					{
-						UpdateMovement( distance * (sa2 - 1.0f));
+						UpdateMovement( distance * (sinePrevious - 1.0f));
 						gachaTime_ = 0f;
 						gachaMoveIndex_++;
 					}
 					else
 					{
-						UpdateMovement( distance * (sa2 - sa1));
+						UpdateMovement( distance * (sinePrevious - sineNow));
 					}
 
 					// 最後まで到達したら、停止演出状態
@@ -540,7 +540,7 @@ namespace MIRAVIK
 		//=------------------------------------------------------
 		private void TouchSkin()
 		{
-			int number = GetTouchSkin (inputPesition_);	// スキンの番号
+			int number = GetTouchSkin (inputPosition_);	// スキンの番号
 
 			int id = -1;
 
@@ -766,7 +766,7 @@ namespace MIRAVIK
 				// The scene index is set to 0 only for this request and then restored, so the ball
 				// prefab is loaded under the shared index.
 				int backupSceneIndex = SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex;
-				SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex = 0;	// ボールモデルは共有で
+				SingletonMonoBehaviour<DataManager>.Instance.CurrentSceneIndex = SceneIndex.Root;	// ボールモデルは共有で
 
 				loadBallData_ = SingletonMonoBehaviour<DataManager>.Instance.LoadAsyncResource( Path.CreateBallPrefabPath(tableData.PrefabName) );
 
