@@ -36,7 +36,7 @@ namespace DRATERIA
         /// <param name="key">パスワード</param>
         protected bool Save( string path, string password, string key )
         {
-            bool ret = false;
+            bool saved = false;
 
             BinaryFormatter formatter = new BinaryFormatter();
             using ( MemoryStream stream = new MemoryStream() ) {
@@ -68,7 +68,7 @@ namespace DRATERIA
                                         // データ
                                         writer.Write( encryptBytes );
 
-                                        ret = true;
+                                        saved = true;
                                     }
                                 }
                             }
@@ -77,7 +77,7 @@ namespace DRATERIA
                 }
             }
 
-            return ret;
+            return saved;
         }
 
         /// <summary>
