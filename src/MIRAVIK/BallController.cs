@@ -226,7 +226,7 @@ public class BallController : MonoBehaviour
         currentRouteLine_ = routeLine;
     }
 
-    public void CorrectOrign( ref Vector3 diff )
+    public void CorrectOrigin( ref Vector3 diff )
     {
         // The same shift is applied to the stored target positions, so that a world origin shift
         // does not make the ball jump.

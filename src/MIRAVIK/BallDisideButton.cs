@@ -33,7 +33,7 @@ namespace MIRAVIK
         {
             if (ApplicationManager.Instance.AppData.
                     GetBall(selectCanvas_.SelectedBallId).Unlocked &&
-                    true != selectCanvas_.IsGachaPeformancing())
+                    true != selectCanvas_.IsGachaPerforming())
             {
                 ButtonVisible(true);
             }

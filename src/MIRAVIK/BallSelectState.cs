@@ -113,7 +113,7 @@ namespace MIRAVIK
             // Restores the default ball before leaving, discarding the current pick.
             if (ballSelectController_ != null && ballSelectController_.BallSelectCanvas.EnableReturnButton())
             {
-                ballSelectController_.BallSelectCanvas.ReturnDefualtBallId();
+                ballSelectController_.BallSelectCanvas.ReturnDefaultBallId();
 
                 SetStageSelectState();
             }

@@ -165,7 +165,7 @@ namespace MIRAVIK
                 case SubState.WaitSetupContinue: // 初期化完了させるBitmapDigit かつ 準備中Anime待ち
                     {
                         RaceController race = Controller as RaceController;
-                        if (race.MasterController.IsRanning())
+                        if (race.MasterController.IsRunning())
                         {
                             // すでにFadeOut開始しているので、非表示化のみ
                             if (totalCoinController_ != null)

@@ -82,7 +82,7 @@ namespace MIRAVIK
 
             // While a draw is animating or coins fall short, the button and every Image under it
             // stop receiving taps.
-            if (selectCanvas_.IsGachaPeformancing() ||
+            if (selectCanvas_.IsGachaPerforming() ||
 				requireCoin > SingletonMonoBehaviour<ApplicationManager>.Instance.AppData.CoinNum)
             {
                 image_.raycastTarget = false;

@@ -198,7 +198,7 @@ namespace MIRAVIK {
 			get { return slowExtinctionParam_; }
 		}
 		
-		public bool IsRanning(){
+		public bool IsRunning(){
 			return state_.IsState(MasterState.run);
 		}
 
@@ -584,14 +584,14 @@ namespace MIRAVIK {
 		/// Shifts every stored world position by the same amount when the origin moves. Without
 		/// this, the route lines would not match the moved course, and progress would jump.
 		/// </summary>
-		public void CorrectOrign( ref Vector3 diff )
+		public void CorrectOrigin( ref Vector3 diff )
 		{
 			oldRouteLine_.back += diff;
 			oldRouteLine_.front += diff;
 			currentRouteLine_.back += diff;
 			currentRouteLine_.front += diff;
 
-			ballController_.CorrectOrign( ref diff );
+			ballController_.CorrectOrigin( ref diff );
 
 			figureController_.gameObject.transform.position += diff;
 		}
@@ -752,7 +752,7 @@ namespace MIRAVIK {
 					StateGiantMotion();
 					break;
 				case MasterState.resumeMotion:
-					StateResumeMotoin();
+					StateResumeMotion();
 					break;
 				case MasterState.gameover:
 					StateGameover();
@@ -848,7 +848,7 @@ namespace MIRAVIK {
 			}
 		}
 
-		private void StateResumeMotoin(){
+		private void StateResumeMotion(){
 			UpdateProgress();
 			UpdateInvincibleTime();
 			UpdatePullItemTime();

@@ -209,7 +209,7 @@ namespace MIRAVIK
             particleList_.Clear();
         }
 
-        public void SetPotision(string key, Vector3 pos)
+        public void SetPosition(string key, Vector3 pos)
         {
             ParticleSystem ps = null;
             if (cache_.TryGetValue(key, out ps))

@@ -30,8 +30,8 @@ namespace MIRAVIK
         // カメラの位置補正用.
         private float cameraDelayCorrect = 0.0f;
 
-        private Vector3 posVerocity_ = Vector3.zero;
-        private Vector3 forVerocity_ = Vector3.zero;
+        private Vector3 posVelocity_ = Vector3.zero;
+        private Vector3 forVelocity_ = Vector3.zero;
 
         private Quaternion lookRotation_ = Quaternion.identity;
 
@@ -132,7 +132,7 @@ namespace MIRAVIK
         /// Shifts the camera by the same world offset as the runner when the origin moves, so the
         /// smoothing doesn't show a jump.
         /// </summary>
-        public void CorrectOrign(ref Vector3 diff)
+        public void CorrectOrigin(ref Vector3 diff)
         {
             transform.position += diff;
         }
@@ -180,7 +180,7 @@ namespace MIRAVIK
             delayCorrect.y = 0.0f;
 
             // 位置補正.
-            Vector3 nextPos = Vector3.SmoothDamp(transform.position, target_.position + delayCorrect, ref posVerocity_, PositionSmooth);
+            Vector3 nextPos = Vector3.SmoothDamp(transform.position, target_.position + delayCorrect, ref posVelocity_, PositionSmooth);
 
             // 距離が離れ過ぎた時の補正.
             Vector3 diff = nextPos - target_.position;
@@ -200,7 +200,7 @@ namespace MIRAVIK
 
 
             // 回転補正.
-            transform.forward = Vector3.SmoothDamp(transform.forward, lookRotation_ * target_.forward, ref forVerocity_, ForwardSmooth);
+            transform.forward = Vector3.SmoothDamp(transform.forward, lookRotation_ * target_.forward, ref forVelocity_, ForwardSmooth);
 
             // FOVアニメーションの更新.
             if(endTimeFov_ > 0f)

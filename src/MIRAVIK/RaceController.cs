@@ -720,15 +720,15 @@ namespace MIRAVIK
                 raceController_.StageManager.ResumeColorAnimation();
             }
 
-            public void CorrectOrign(ref Vector3 diff)
+            public void CorrectOrigin(ref Vector3 diff)
             {
                 if( raceController_.MasterController != null )
                 {
-                    raceController_.MasterController.CorrectOrign(ref diff);
+                    raceController_.MasterController.CorrectOrigin(ref diff);
                 }
                 if( raceController_.RaceCamera != null )
                 {
-                    raceController_.RaceCamera.CorrectOrign(ref diff);
+                    raceController_.RaceCamera.CorrectOrigin(ref diff);
                 }
             }
 

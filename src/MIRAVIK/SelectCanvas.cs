@@ -931,7 +931,7 @@ namespace MIRAVIK
 		//=------------------------------------------------------
 		// デフォルトであるキャラになるようにスキンを移動させる。
 		//=------------------------------------------------------
-		public void ReturnDefualtBallId()
+		public void ReturnDefaultBallId()
 		{
 			// Decide blocks further input handling, since UpdateInput has no case for it.
 			moveState_ = MoveState.Decide;
@@ -965,7 +965,7 @@ namespace MIRAVIK
 		{
 			// Returning is refused during a slide, the gacha show, or while a model load is still
 			// pending.
-			if (SelectCanvasMoveState == SelectCanvas.MoveState.SkinChange || IsGachaPeformancing ()) {
+			if (SelectCanvasMoveState == SelectCanvas.MoveState.SkinChange || IsGachaPerforming ()) {
 				return false;
 			}
 			if (this.SelectCanvasSubState != SelectCanvas.SubState.WaitBallChange) {
@@ -975,7 +975,7 @@ namespace MIRAVIK
 		}
 
 		// ガチャ演出中かどうか
-		public bool IsGachaPeformancing()
+		public bool IsGachaPerforming()
 		{
 			switch( SelectCanvasMoveState )
 			{

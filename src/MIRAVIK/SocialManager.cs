@@ -173,11 +173,11 @@ namespace MIRAVIK
             }
         }
 
-        private class ShowAchivementProcess : ProcessElement
+        private class ShowAchievementProcess : ProcessElement
         {
             private event System.Action Callback = () => { };
 
-            public ShowAchivementProcess(SocialManager manager, System.Action callback) : base(manager)
+            public ShowAchievementProcess(SocialManager manager, System.Action callback) : base(manager)
             {
                 if (null != callback)
                 {
@@ -268,11 +268,11 @@ namespace MIRAVIK
             }
         }
 
-        private class LoadAchivementProcess : ProcessElement
+        private class LoadAchievementProcess : ProcessElement
         {
             private event System.Action<UnityEngine.SocialPlatforms.IAchievement[]> Callback = (b) => { };
 
-            public LoadAchivementProcess(SocialManager manager, System.Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) : base(manager)
+            public LoadAchievementProcess(SocialManager manager, System.Action<UnityEngine.SocialPlatforms.IAchievement[]> callback) : base(manager)
             {
                 if (null != callback)
                 {
@@ -290,19 +290,19 @@ namespace MIRAVIK
                     return;
                 }
 
-                Social.LoadAchievements((achivements) =>
+                Social.LoadAchievements((achievements) =>
                 {
-                    Callback(achivements);
+                    Callback(achievements);
                     IsFinish = true;
                 });
             }
         }
 
-        private class LoadAchivementDescriptionsProcess : ProcessElement
+        private class LoadAchievementDescriptionsProcess : ProcessElement
         {
             private event System.Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> Callback = (b) => { };
 
-            public LoadAchivementDescriptionsProcess(SocialManager manager, System.Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> callback) : base(manager)
+            public LoadAchievementDescriptionsProcess(SocialManager manager, System.Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> callback) : base(manager)
             {
                 if (null != callback)
                 {
@@ -319,9 +319,9 @@ namespace MIRAVIK
                     return;
                 }
 
-                Social.LoadAchievementDescriptions((achivements) =>
+                Social.LoadAchievementDescriptions((descriptions) =>
                 {
-                    Callback(achivements);
+                    Callback(descriptions);
                     IsFinish = true;
                 });
             }
@@ -674,7 +674,7 @@ namespace MIRAVIK
 
         public void ShowAchievements(System.Action callback = null)
         {
-            var process = new ShowAchivementProcess(this, callback);
+            var process = new ShowAchievementProcess(this, callback);
             process.Execute();
         }
 
@@ -691,12 +691,12 @@ namespace MIRAVIK
 
         public void LoadAchievement(System.Action<UnityEngine.SocialPlatforms.IAchievement[]> callback = null)
         {
-            processQueue_.Enqueue(new LoadAchivementProcess(this, callback));
+            processQueue_.Enqueue(new LoadAchievementProcess(this, callback));
         }
 
         public void LoadAchievementDescriptions(System.Action<UnityEngine.SocialPlatforms.IAchievementDescription[]> callback = null)
         {
-            processQueue_.Enqueue(new LoadAchivementDescriptionsProcess(this, callback));
+            processQueue_.Enqueue(new LoadAchievementDescriptionsProcess(this, callback));
         }
 
         public void ResetAchievement(System.Action<bool> callback = null)

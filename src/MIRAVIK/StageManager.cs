@@ -47,7 +47,7 @@ namespace MIRAVIK
 		/// Once the current piece is further than this from the origin, the whole stage shifts back
 		/// so float precision holds up.
 		/// </summary>
-		const float CorrectOrignDistance = 2000.0f;
+		const float CorrectOriginDistance = 2000.0f;
 
 		public StageDataObject StageDataObject { get { return stageData_; } }
 		StageDataObject	stageData_;
@@ -135,7 +135,7 @@ namespace MIRAVIK
 		/// Moves every stage child so the current piece sits at the origin. The offset is returned
 		/// so other objects can shift by the same amount.
 		/// </summary>
-		public Vector3 CorrectOrign()
+		public Vector3 CorrectOrigin()
 		{
 			// 　カメラのズレだか計算上のズレだか補正する
 			var offset = this.first_.Instance.transform.position * -1;
@@ -482,11 +482,11 @@ namespace MIRAVIK
 		{
 			UpdateColorAnimation();
 
-			if (currentDistance_ > CorrectOrignDistance)
+			if (currentDistance_ > CorrectOriginDistance)
 			{
-				var offset = CorrectOrign ();
+				var offset = CorrectOrigin ();
 				// Other listeners get the same offset so they stay aligned with the moved stage.
-				RaceController.Instance.RaceEventRaceiver.CorrectOrign(ref offset);
+				RaceController.Instance.RaceEventRaceiver.CorrectOrigin(ref offset);
 				currentDistance_ = 0;
 			}
 		}

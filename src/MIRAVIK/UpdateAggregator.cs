@@ -60,7 +60,7 @@ namespace MIRAVIK
                 if (instance_ == null) { instance_ = new ListType(); }
             }
 
-            public static void DestoryInstance()
+            public static void DestroyInstance()
             {
                 instance_ = null;
             }

@@ -216,7 +216,7 @@ namespace Game.Tests
 
 			Assert.True(Host.Game.Tap("Gacha"));
 			Host.Game.Frame();
-			Assert.True(Canvas.IsGachaPeformancing());
+			Assert.True(Canvas.IsGachaPerforming());
 			Assert.False(Host.Game.Find("Decide").GetComponent<Button>().interactable);
 			Host.Game.Wait(4f);
 

@@ -178,7 +178,7 @@ namespace Game.Tests
 			Assert.Equal(50, AppData.CoinNum);
 			Assert.True(Status.BBADistance > Status.BBADistanceLimit - 10f);
 			WaitFor("Ingame");
-			Assert.True(Rider.IsRanning());
+			Assert.True(Rider.IsRunning());
 			Assert.False(Status.IsIngameFinish);
 			Assert.Empty(Engine.Errors);
 		}
